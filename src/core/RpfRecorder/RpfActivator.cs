@@ -70,7 +70,7 @@ namespace MS.RecordPlaybackFramework
             AppDomainSetup myDomainSetup = new AppDomainSetup();
 
             //We don't reference anything but whats in our basedirectory, so this is what should be passedin.
-            myDomainSetup.ApplicationBase = _rpfAssembly.Location.Substring(0, _rpfAssembly.Location.LastIndexOf('\\'));
+            myDomainSetup.ApplicationBase = _rpfAssembly.Location.Substring(0, _rpfAssembly.Location.LastIndexOf(Path.DirectorySeparatorChar));
 
 
             _rpfAppDomain = AppDomain.CreateDomain("RPFAppDomain", null, myDomainSetup);

@@ -1,0 +1,152 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Runtime.Remoting.Lifetime;
+using System.Windows.Forms;
+using MS.RecordPlaybackFramework;
+
+namespace RPF
+{
+    /// <summary>
+    /// RPF's main window: loads the collector, aggregator and code generator, records and shows the steps.
+    /// </summary>
+    internal class RpfMain : Form
+    {
+        #region Member data
+
+        private RpfActivator _rpfActivator;
+        private RpfRecorder _rpfRecorder;
+        private bool _recording;
+
+        private FlowLayoutPanel _commandPanel;
+        private Button _recordButton;
+        private Button _stopButton;
+        private ListView _stepsListView;
+
+        #endregion
+
+        #region Constructor
+
+        /// <summary>
+        /// Creates the main window and loads RPF's components from RPF's own assembly.
+        /// </summary>
+        public RpfMain()
+        {
+            InitializeComponent();
+
+            Assembly rpfAssembly = Assembly.GetExecutingAssembly();
+            _rpfActivator = new RpfActivator(new Assembly[] { rpfAssembly }, rpfAssembly, rpfAssembly, false);
+            _rpfRecorder = _rpfActivator.RpfRecorder;
+            _rpfRecorder.RecordedStepsUpdated += new RecordedStepsUpdatedEventHandler(OnRecordedStepsUpdated);
+            UpdateCommands();
+        }
+
+        private void InitializeComponent()
+        {
+            _commandPanel = new FlowLayoutPanel();
+            _recordButton = new Button();
+            _stopButton = new Button();
+            _stepsListView = new ListView();
+
+            _recordButton.Text = "Record";
+            _recordButton.Click += new EventHandler(OnRecordClick);
+            _stopButton.Text = "Stop";
+            _stopButton.Click += new EventHandler(OnStopClick);
+
+            _commandPanel.Dock = DockStyle.Top;
+            _commandPanel.AutoSize = true;
+            _commandPanel.Controls.Add(_recordButton);
+            _commandPanel.Controls.Add(_stopButton);
+
+            _stepsListView.Dock = DockStyle.Fill;
+            _stepsListView.View = View.Details;
+            _stepsListView.FullRowSelect = true;
+            _stepsListView.Columns.Add("Step", 600);
+
+            Text = "Record & Playback Framework";
+            ClientSize = new Size(760, 420);
+            Controls.Add(_stepsListView);
+            Controls.Add(_commandPanel);
+        }
+
+        #endregion
+
+        #region Recording
+
+        private void OnRecordClick(object sender, EventArgs e)
+        {
+            _stepsListView.Items.Clear();
+            _rpfRecorder.StartRecording(null);
+            _recording = true;
+            UpdateCommands();
+        }
+
+        private void OnStopClick(object sender, EventArgs e)
+        {
+            _rpfRecorder.StopRecording();
+            _recording = false;
+            UpdateCommands();
+        }
+
+        private void UpdateCommands()
+        {
+            _recordButton.Enabled = !_recording;
+            _stopButton.Enabled = _recording;
+        }
+
+        /// <summary>
+        /// Called on the RPF AppDomain's thread: the rows are changed on the UI thread.
+        /// </summary>
+        private void OnRecordedStepsUpdated(object sender, RecordedStepsUpdatedEventArgs e)
+        {
+            BeginInvoke(new RecordedStepsUpdatedEventHandler(ShowRecordedSteps), sender, e);
+        }
+
+        /// <summary>
+        /// Inserts the updated steps at e.InsertIndex; aggregated steps replace the rows from there on.
+        /// </summary>
+        private void ShowRecordedSteps(object sender, RecordedStepsUpdatedEventArgs e)
+        {
+            while (e.AggregatorRulesApplied && _stepsListView.Items.Count > e.InsertIndex)
+            {
+                _stepsListView.Items.RemoveAt(e.InsertIndex);
+            }
+            int index = e.InsertIndex;
+            foreach (IRpfRecordedStep step in e.UpdatedSteps)
+            {
+                _stepsListView.Items.Insert(index++, StepRow(step));
+            }
+        }
+
+        private static ListViewItem StepRow(IRpfRecordedStep step)
+        {
+            return new ListViewItem(step.ToString());
+        }
+
+        #endregion
+
+        #region Lifetime
+
+        /// <summary>
+        /// The recorder calls this window from the RPF AppDomain: it lives as long as the process.
+        /// </summary>
+        public override object InitializeLifetimeService()
+        {
+            ILease lease = (ILease)base.InitializeLifetimeService();
+            if (lease.CurrentState == LeaseState.Initial)
+                lease.InitialLeaseTime = TimeSpan.Zero;
+            return lease;
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (_recording)
+            {
+                OnStopClick(this, EventArgs.Empty);
+            }
+            base.OnFormClosing(e);
+        }
+
+        #endregion
+    }
+}
