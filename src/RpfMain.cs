@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.Remoting.Lifetime;
 using System.Windows.Forms;
 using MS.RecordPlaybackFramework;
+using MS.RecordPlaybackFramework.RpfNativeCollector;
 
 namespace RPF
 {
@@ -16,6 +17,7 @@ namespace RPF
 
         private RpfActivator _rpfActivator;
         private RpfRecorder _rpfRecorder;
+        private NativeCollectorRecordingOptions _recordingOptions = new NativeCollectorRecordingOptions();
         private bool _recording;
 
         private FlowLayoutPanel _commandPanel;
@@ -61,7 +63,10 @@ namespace RPF
             _stepsListView.Dock = DockStyle.Fill;
             _stepsListView.View = View.Details;
             _stepsListView.FullRowSelect = true;
-            _stepsListView.Columns.Add("Step", 600);
+            _stepsListView.Columns.Add("Action", 130);
+            _stepsListView.Columns.Add("Modifiers", 70);
+            _stepsListView.Columns.Add("Element", 130);
+            _stepsListView.Columns.Add("QueryId", 420);
 
             Text = "Record & Playback Framework";
             ClientSize = new Size(760, 420);
@@ -76,6 +81,10 @@ namespace RPF
         private void OnRecordClick(object sender, EventArgs e)
         {
             _stepsListView.Items.Clear();
+            foreach (IRpfCollector collector in _rpfRecorder.LoadedCollectors)
+            {
+                collector.RecordingOptions = _recordingOptions;
+            }
             _rpfRecorder.StartRecording(null);
             _recording = true;
             UpdateCommands();
@@ -118,9 +127,14 @@ namespace RPF
             }
         }
 
+        /// <summary>
+        /// The row of a step: its action, key modifiers, element name and QueryId.
+        /// </summary>
         private static ListViewItem StepRow(IRpfRecordedStep step)
         {
-            return new ListViewItem(step.ToString());
+            RecordedStep recordedStep = (RecordedStep)step;
+            IRpfElementInfo element = 0 < recordedStep.MsaaElements.Count ? (IRpfElementInfo)recordedStep.MsaaElements[0] : new VoidElementInfo();
+            return new ListViewItem(new string[] { recordedStep.ActionName, recordedStep.KeyModifiers, element.Name, element.QueryId });
         }
 
         #endregion

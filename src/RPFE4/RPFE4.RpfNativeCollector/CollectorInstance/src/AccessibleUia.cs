@@ -7,6 +7,7 @@ using System.Reflection;
 using System.IO;
 
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Globalization;
 using MS.RecordPlaybackFramework.Extensions;
 
