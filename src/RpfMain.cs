@@ -1,9 +1,11 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Runtime.Remoting.Lifetime;
 using System.Windows.Forms;
 using MS.RecordPlaybackFramework;
+using MS.RecordPlaybackFramework.RpfNativeAggregator;
 using MS.RecordPlaybackFramework.RpfNativeCollector;
 
 namespace RPF
@@ -40,6 +42,7 @@ namespace RPF
             _rpfActivator = new RpfActivator(new Assembly[] { rpfAssembly }, rpfAssembly, rpfAssembly, false);
             _rpfRecorder = _rpfActivator.RpfRecorder;
             _rpfRecorder.RecordedStepsUpdated += new RecordedStepsUpdatedEventHandler(OnRecordedStepsUpdated);
+            LoadDefaultAdvancedFilters();
             UpdateCommands();
         }
 
@@ -59,6 +62,7 @@ namespace RPF
             _commandPanel.AutoSize = true;
             _commandPanel.Controls.Add(_recordButton);
             _commandPanel.Controls.Add(_stopButton);
+            InitializeAdvancedFiltersCommands();
 
             _stepsListView.Dock = DockStyle.Fill;
             _stepsListView.View = View.Details;
@@ -101,6 +105,7 @@ namespace RPF
         {
             _recordButton.Enabled = !_recording;
             _stopButton.Enabled = _recording;
+            _applyFiltersOnFlyCheckBox.Enabled = !_recording;
         }
 
         /// <summary>
@@ -135,6 +140,87 @@ namespace RPF
             RecordedStep recordedStep = (RecordedStep)step;
             IRpfElementInfo element = 0 < recordedStep.MsaaElements.Count ? (IRpfElementInfo)recordedStep.MsaaElements[0] : new VoidElementInfo();
             return new ListViewItem(new string[] { recordedStep.ActionName, recordedStep.KeyModifiers, element.Name, element.QueryId });
+        }
+
+        #endregion
+
+        #region Advanced filters
+
+        private Button _advancedFiltersButton;
+        private CheckBox _applyFiltersOnFlyCheckBox;
+
+        /// <summary>
+        /// Adds "Advanced Filters..." and "Apply filters while recording" to the commands; Stop then filters the steps.
+        /// </summary>
+        private void InitializeAdvancedFiltersCommands()
+        {
+            _advancedFiltersButton = new Button();
+            _advancedFiltersButton.Text = "Advanced Filters...";
+            _advancedFiltersButton.AutoSize = true;
+            _advancedFiltersButton.Click += new EventHandler(OnAdvancedFiltersClick);
+            _applyFiltersOnFlyCheckBox = new CheckBox();
+            _applyFiltersOnFlyCheckBox.Text = "Apply filters while recording";
+            _applyFiltersOnFlyCheckBox.AutoSize = true;
+            _applyFiltersOnFlyCheckBox.CheckedChanged += new EventHandler(OnApplyFiltersOnFlyChanged);
+            // Runs after OnStopClick, which was added first.
+            _stopButton.Click += new EventHandler(OnStopApplyAdvancedFilters);
+            _commandPanel.Controls.Add(_advancedFiltersButton);
+            _commandPanel.Controls.Add(_applyFiltersOnFlyCheckBox);
+        }
+
+        /// <summary>
+        /// The aggregator reached across the AppDomain boundary.
+        /// </summary>
+        private NativeAggregator Aggregator
+        {
+            get { return (NativeAggregator)_rpfRecorder.LoadedAggregator; }
+        }
+
+        /// <summary>
+        /// Hands the filters of AdvancedFilters.raf, beside RPF.exe, to the aggregator.
+        /// </summary>
+        private void LoadDefaultAdvancedFilters()
+        {
+            string fileName = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "AdvancedFilters.raf");
+            using (UIAdvancedFilters dialog = new UIAdvancedFilters())
+            {
+                dialog.UIAdvancedFiltersSupport.OpenAdvancedFiltersFile(fileName);
+                Aggregator.AdvancedFilters = dialog.UIAdvancedFiltersSupport.AdvancedFilters;
+            }
+        }
+
+        /// <summary>
+        /// Edits the aggregator's filters in their dialog; closing it with Close hands the edited filters back.
+        /// </summary>
+        private void OnAdvancedFiltersClick(object sender, EventArgs e)
+        {
+            using (UIAdvancedFilters dialog = new UIAdvancedFilters())
+            {
+                dialog.UIAdvancedFiltersSupport.InitAdvancedFilters(Aggregator.AdvancedFilters);
+                dialog.InitializeDialog();
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    Aggregator.AdvancedFilters = dialog.UIAdvancedFiltersSupport.AdvancedFilters;
+                }
+            }
+        }
+
+        private void OnApplyFiltersOnFlyChanged(object sender, EventArgs e)
+        {
+            _rpfRecorder.ApplyAggregatorRulesOnFly = _applyFiltersOnFlyCheckBox.Checked;
+        }
+
+        /// <summary>
+        /// Without filtering while recording, the finalized steps are filtered at Stop; the rows are replaced
+        /// after the rows still queued from the recording.
+        /// </summary>
+        private void OnStopApplyAdvancedFilters(object sender, EventArgs e)
+        {
+            if (_rpfRecorder.ApplyAggregatorRulesOnFly)
+                return;
+            RpfRecordedStepCollection steps = Aggregator.ApplyRules(_rpfRecorder.GetFinalizedRecordedSteps);
+            _rpfRecorder.InitFinalizedRecordedStepsCollection(steps);
+            BeginInvoke(new RecordedStepsUpdatedEventHandler(ShowRecordedSteps), this, new RecordedStepsUpdatedEventArgs(0, true, steps));
         }
 
         #endregion

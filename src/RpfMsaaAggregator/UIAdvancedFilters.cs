@@ -680,6 +680,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
                 try
                 {
                     _uiAdvancedFiltersSupport.AdvancedFilters.VerifyAdvancedFilterCollectionValid();
+                    DialogResult = DialogResult.OK;
                 }
                 catch (InvalidAdvancedFilterException ex)
                 {
