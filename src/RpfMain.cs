@@ -59,6 +59,16 @@ namespace RPF
             _commandPanel.AutoSize = true;
             _commandPanel.Controls.Add(_recordButton);
             _commandPanel.Controls.Add(_stopButton);
+            Button generateCodeButton = new Button();
+            generateCodeButton.Text = "Generate Code...";
+            generateCodeButton.AutoSize = true;
+            generateCodeButton.Click += new EventHandler(OnGenerateCodeClick);
+            _commandPanel.Controls.Add(generateCodeButton);
+            Button generateQueryIdsButton = new Button();
+            generateQueryIdsButton.Text = "Generate QueryIds...";
+            generateQueryIdsButton.AutoSize = true;
+            generateQueryIdsButton.Click += new EventHandler(OnGenerateQueryIdsClick);
+            _commandPanel.Controls.Add(generateQueryIdsButton);
 
             _stepsListView.Dock = DockStyle.Fill;
             _stepsListView.View = View.Details;
@@ -135,6 +145,29 @@ namespace RPF
             RecordedStep recordedStep = (RecordedStep)step;
             IRpfElementInfo element = 0 < recordedStep.MsaaElements.Count ? (IRpfElementInfo)recordedStep.MsaaElements[0] : new VoidElementInfo();
             return new ListViewItem(new string[] { recordedStep.ActionName, recordedStep.KeyModifiers, element.Name, element.QueryId });
+        }
+
+        #endregion
+
+        #region Code generation
+
+        private void OnGenerateCodeClick(object sender, EventArgs e)
+        {
+            GenerateCode(false);
+        }
+
+        private void OnGenerateQueryIdsClick(object sender, EventArgs e)
+        {
+            GenerateCode(true);
+        }
+
+        /// <summary>
+        /// Opens the code generator's dialog over the current steps: for their playback code, or for their QueryIds only.
+        /// </summary>
+        private void GenerateCode(bool queryIdsOnly)
+        {
+            MS.RecordPlaybackFramework.RpfNativeCodeGenerator.NativeCodeGenerator.QueryIdsOnly = queryIdsOnly;
+            _rpfRecorder.LoadedCodeGenerator.GenerateCode(_rpfRecorder.GetFinalizedRecordedSteps);
         }
 
         #endregion

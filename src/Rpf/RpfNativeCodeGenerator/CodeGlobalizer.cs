@@ -1725,7 +1725,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             fetchResourcesSearchTypes += (0x00400000); // App compat fix
 
             // search in loaded modules
-            if (0 != ((int)searchStrategy & (int)SearchStrategies.SearchInModules))
+            if (0 != ((int)searchStrategy & (int)SearchStrategies.InLoadedModules))
             {
                 SetStatusBarText(this._globalizationStatusStrip, "Searching in Modules ...");
 
@@ -1792,7 +1792,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             }
 
             // search in local database
-            if (_useResourceKeyDatabase && (0 != ((int)searchStrategy & (int)SearchStrategies.SearchInLocalDatabase)))
+            if (_useResourceKeyDatabase && (0 != ((int)searchStrategy & (int)SearchStrategies.InLocalDatabase)))
             {
                 SetStatusBarText(this._globalizationStatusStrip, "Waiting for Local Database to be loaded ...");
 
@@ -1806,7 +1806,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
             notFoundStrings = GetNotFoundStrings();
 
-            bool searchInDirectoryEnabled = !(0 == ((int)searchStrategy & (int)SearchStrategies.SearchInDirectory));
+            bool searchInDirectoryEnabled = !(0 == ((int)searchStrategy & (int)SearchStrategies.InDirectory));
             if (false == searchInDirectoryEnabled &&
                 (0 < notFoundStrings.Count) &&
                 (null != searchDirectory) && (0 < searchDirectory.Length))

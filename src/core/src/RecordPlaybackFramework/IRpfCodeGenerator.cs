@@ -7,5 +7,9 @@ namespace MS.RecordPlaybackFramework
     /// </summary>
     internal interface IRpfCodeGenerator
     {
+        /// <summary>
+        /// Generates the playback code of the steps, as the user chooses, and returns it.
+        /// </summary>
+        string GenerateCode(RpfRecordedStepCollection recordedSteps);
     }
 }
