@@ -22,7 +22,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
         private const string SendKeysAction = "SendKeys";
 
         /// <summary>
-        /// The SendKeys prefixes of the key modifiers the Listener records.
+        /// The SendKeys prefixes of the key modifiers the Listener records (its Win has none).
         /// </summary>
         private static readonly Dictionary<string, string> SendKeysModifiers = new Dictionary<string, string>
         {
@@ -37,6 +37,9 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
         #region Constructor, lifetime
 
+        /// <summary>
+        /// A generator with the default options; RpfActivator creates it.
+        /// </summary>
         public NativeCodeGenerator()
         {
             GeneratorOptions = new GeneratorOptions();
