@@ -63,6 +63,16 @@ namespace RPF
             _commandPanel.Controls.Add(_recordButton);
             _commandPanel.Controls.Add(_stopButton);
             InitializeAdvancedFiltersCommands();
+            Button generateCodeButton = new Button();
+            generateCodeButton.Text = "Generate Code...";
+            generateCodeButton.AutoSize = true;
+            generateCodeButton.Click += new EventHandler(OnGenerateCodeClick);
+            _commandPanel.Controls.Add(generateCodeButton);
+            Button generateQueryIdsButton = new Button();
+            generateQueryIdsButton.Text = "Generate QueryIds...";
+            generateQueryIdsButton.AutoSize = true;
+            generateQueryIdsButton.Click += new EventHandler(OnGenerateQueryIdsClick);
+            _commandPanel.Controls.Add(generateQueryIdsButton);
 
             _stepsListView.Dock = DockStyle.Fill;
             _stepsListView.View = View.Details;
@@ -221,6 +231,29 @@ namespace RPF
             RpfRecordedStepCollection steps = Aggregator.ApplyRules(_rpfRecorder.GetFinalizedRecordedSteps);
             _rpfRecorder.InitFinalizedRecordedStepsCollection(steps);
             BeginInvoke(new RecordedStepsUpdatedEventHandler(ShowRecordedSteps), this, new RecordedStepsUpdatedEventArgs(0, true, steps));
+        }
+
+        #endregion
+
+        #region Code generation
+
+        private void OnGenerateCodeClick(object sender, EventArgs e)
+        {
+            GenerateCode(false);
+        }
+
+        private void OnGenerateQueryIdsClick(object sender, EventArgs e)
+        {
+            GenerateCode(true);
+        }
+
+        /// <summary>
+        /// Opens the code generator's dialog over the current steps: for their playback code, or for their QueryIds only.
+        /// </summary>
+        private void GenerateCode(bool queryIdsOnly)
+        {
+            MS.RecordPlaybackFramework.RpfNativeCodeGenerator.NativeCodeGenerator.QueryIdsOnly = queryIdsOnly;
+            _rpfRecorder.LoadedCodeGenerator.GenerateCode(_rpfRecorder.GetFinalizedRecordedSteps);
         }
 
         #endregion
