@@ -107,6 +107,7 @@ namespace StandInDesktop
                 content = new DesktopElement(this, window, window.Accessible, window.Text, Int(node, "role", 0), window.Rect);
                 Register(content);
                 window.Accessible.AddChild(content);
+                window.Client = content;
             }
             content.Describe(node);
             ReadChildren(node, window, content);

@@ -59,6 +59,7 @@ namespace StandInDesktop
             Rect = rect;
             Visible = visible;
             Accessible = new DesktopElement(desktop, this, parentElement, text, DesktopElement.ROLE_SYSTEM_WINDOW, rect);
+            Client = Accessible;
         }
 
         public IntPtr Handle { get; private set; }
@@ -73,6 +74,9 @@ namespace StandInDesktop
 
         /// <summary>The window's accessible object: its text as name, its elements and child windows as children.</summary>
         public DesktopElement Accessible { get; private set; }
+
+        /// <summary>The window's client object: the element of its role when described with one, else its accessible object.</summary>
+        public DesktopElement Client { get; internal set; }
 
         /// <summary>The child windows, bottom first.</summary>
         public IList<DesktopWindow> Children

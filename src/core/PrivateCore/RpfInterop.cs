@@ -102,7 +102,7 @@ namespace MS.RecordPlaybackFramework
             AccessibleUia accessibleUia = new AccessibleUia(automationElement);
 
             //If the specified element was invalid, we can't do anything
-            if (null == accessibleUia)
+            if (null == automationElement)
             {
                 return 50;
             }

@@ -89,7 +89,15 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             //
             // first load unmanaged dll
             //
-            Type type = Type.GetTypeFromProgID("RpfUiaUnmanaged.RpfComponent");
+            Type type = null;
+            try
+            {
+                type = Type.GetTypeFromProgID("RpfUiaUnmanaged.RpfComponent");
+            }
+            catch (NotImplementedException)
+            {
+                // Mono has no COM activation: no component is registered there
+            }
             if (null == type)
             {
                 errorMessage = "RpfUiaUnmanaged.dll is not registered";
