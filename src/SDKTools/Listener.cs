@@ -495,7 +495,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             if (NativeMethods.EVENT_OBJECT_FOCUS == accEvent)
             {
                 _lastFocusedHwnd = rawInfo._hwnd;
-                _lastFocusedPAcc = accessible;
+                // the focused element as the technology recorded names it
+                _lastFocusedPAcc = AccTechnology.UIA == _recordingOptions.AccTechnology ? (IAccessible)AccessibleUia.FocusedAccessibleUia() ?? accessible : accessible;
                 _lastFocusedChildId = childId;
             }
 

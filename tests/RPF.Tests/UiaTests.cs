@@ -41,7 +41,8 @@ namespace RPF.Tests
         public void RecordingWithUiaNamesElementsByAutomationIdOrControlId()
         {
             RecordedStep[] steps = RecordWithUia(
-                "<Move x='20' y='20'/>" + Click + "<Move x='120' y='20'/>" + Click + "<Move x='640' y='260'/>" + Click, 3);
+                "<Move x='20' y='20'/>" + Click + "<Move x='120' y='20'/>" + Click + "<Move x='640' y='260'/>" + Click +
+                "<Focus target='countryText'/><Key vk='65'/>", 4);
 
             MsaaElementInfo save = steps[0].MsaaElements[0];
             Assert.Equal(new[] { "Save", "push button", "saveButton", "Button" }, new[] { save.Name, save.Type, save.AutomationId, save.ClassName });
@@ -49,6 +50,8 @@ namespace RPF.Tests
             Assert.Equal(";AutomationId = 'OrdersWindow';Name = 'Close' && Role = 'push button'", steps[1].MsaaElements[0].QueryId);
             // a Win32 control's automation id is its control id
             Assert.Equal(";Name => 'Print' && ClassName => '#32770';ControlId = '2'", steps[2].MsaaElements[0].QueryId);
+            // keys go to the focused element, named by UIA too
+            Assert.Equal(AccTechnology.UIA, steps[3].MsaaElements[0]._accTechnology);
         }
 
         [Fact]
