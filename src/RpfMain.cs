@@ -73,6 +73,11 @@ namespace RPF
             generateQueryIdsButton.AutoSize = true;
             generateQueryIdsButton.Click += new EventHandler(OnGenerateQueryIdsClick);
             _commandPanel.Controls.Add(generateQueryIdsButton);
+            Button globalizeCodeFromFileButton = new Button();
+            globalizeCodeFromFileButton.Text = "Globalize Code From File...";
+            globalizeCodeFromFileButton.AutoSize = true;
+            globalizeCodeFromFileButton.Click += new EventHandler(OnGlobalizeCodeFromFileClick);
+            _commandPanel.Controls.Add(globalizeCodeFromFileButton);
 
             _stepsListView.Dock = DockStyle.Fill;
             _stepsListView.View = View.Details;
@@ -254,6 +259,26 @@ namespace RPF
         {
             MS.RecordPlaybackFramework.RpfNativeCodeGenerator.NativeCodeGenerator.QueryIdsOnly = queryIdsOnly;
             _rpfRecorder.LoadedCodeGenerator.GenerateCode(_rpfRecorder.GetFinalizedRecordedSteps);
+        }
+
+        /// <summary>
+        /// Asks for a code file and its modules-info file and opens the code generator's dialog to globalize the code.
+        /// </summary>
+        private void OnGlobalizeCodeFromFileClick(object sender, EventArgs e)
+        {
+            using (OpenFileDialog codeFileDialog = new OpenFileDialog())
+            using (OpenFileDialog modulesInfoFileDialog = new OpenFileDialog())
+            {
+                codeFileDialog.Title = "Code File To Globalize";
+                codeFileDialog.Filter = "Code files (*.cs;*.vb;*.cpp;*.h)|*.cs;*.vb;*.cpp;*.h|All files (*.*)|*.*";
+                modulesInfoFileDialog.Title = "Modules Info File Of The Code";
+                modulesInfoFileDialog.Filter = "Modules info files (*.xml)|*.xml|All files (*.*)|*.*";
+                if (DialogResult.OK == codeFileDialog.ShowDialog(this) && DialogResult.OK == modulesInfoFileDialog.ShowDialog(this))
+                {
+                    MS.RecordPlaybackFramework.RpfNativeCodeGenerator.NativeCodeGenerator.QueryIdsOnly = false;
+                    _rpfRecorder.LoadedCodeGenerator.GlobalizeCodeFromFile(codeFileDialog.FileName, modulesInfoFileDialog.FileName);
+                }
+            }
         }
 
         #endregion

@@ -2092,9 +2092,9 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             string resourceFilePath = (string)_resourceKeyDatabase.FilesTable.GetKey(resFileTableIndex);
 
             string initialDirectory = _resourceKeyDatabase.InitialDirectory;
-            if (!initialDirectory.EndsWith("\\", StringComparison.Ordinal))
+            if (!initialDirectory.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal))
             {
-                initialDirectory += "\\";
+                initialDirectory += Path.DirectorySeparatorChar;
             }
             resourceFilePath = resourceFilePath.Insert(0, initialDirectory);
 
@@ -3204,7 +3204,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                                     {
                                         if (CodeGlobalizer._codeGeneratorOptions.GenerateQidsInSeparateRegion)
                                         {
-                                            composedString += ", New Object() { { ";
+                                            composedString += ", New Object() { ";
                                         }
                                         else
                                         {
@@ -3809,7 +3809,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                 if (addToDatabase)
                 {
-                    string resFilePath = lowercasedResFileName.Replace(initialDir + "\\", "");
+                    string resFilePath = lowercasedResFileName.Replace(initialDir + Path.DirectorySeparatorChar, "");
                     list = (List<int>)_resourceKeyDatabase.NamesTable[strings[1]];
                     if (null == list)
                     {
@@ -3859,7 +3859,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                 resKeyName = (string)_resourceKeyDatabase.ResourceKeys[j];
                 strings = resKeyName.Split(new char[] { resKeyName[0] });
-                string resFilePath = strings[3].ToLower(CultureInfo.CurrentCulture).Replace(initialDir + "\\", "");
+                string resFilePath = strings[3].ToLower(CultureInfo.CurrentCulture).Replace(initialDir + Path.DirectorySeparatorChar, "");
 
                 resKeyName = resKeyName.Replace(resKeyName[0] + strings[1] + resKeyName[0],
                                             resKeyName[0] + _resourceKeyDatabase.NamesTable.IndexOfKey(strings[1]).ToString(CultureInfo.CurrentCulture)
@@ -3894,7 +3894,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             _buildDatabaseForm = new BuildDatabaseForm();
             _buildDatabaseForm.Text = "Optimizing Database - Pass One (Of Two) ...";
             _buildDatabaseForm.InitProgressBar(_resourceKeysList.Count);
-            _showProgressBarThreadStarted.Set();
+            _buildDatabaseForm.Shown += delegate { _showProgressBarThreadStarted.Set(); };
             _buildDatabaseForm.ShowDialog();
         }
 
@@ -3903,7 +3903,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             _buildDatabaseForm = new BuildDatabaseForm();
             _buildDatabaseForm.Text = "Optimizing Database - Pass Two (Of Two) ...";
             _buildDatabaseForm.InitProgressBar(_resourceKeyDatabase.ResourceKeys.Count);
-            _showProgressBarThreadStarted.Set();
+            _buildDatabaseForm.Shown += delegate { _showProgressBarThreadStarted.Set(); };
             _buildDatabaseForm.ShowDialog();
         }
 

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Runtime.Remoting.Lifetime;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -20,6 +23,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
         private const string NewLine = "\r\n";
         private const string QueryIdsRegion = "QueryIds";
         private const string SendKeysAction = "SendKeys";
+        private const string FromPartialQueryId = "FromPartialQueryId";
+        private const string PseudoLocFileName = "PseudoLoc.xml";
+        private const string ResourceKeyDatabaseFileName = "ResourceKeysDatabase.bin";
+        private const string ModulesInfoFileName = "RecordedSteps.ModulesInfo.xml";
 
         /// <summary>
         /// The SendKeys prefixes of the key modifiers the Listener records (its Win has none).
@@ -29,20 +36,32 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             { "Ctrl", "^" }, { "Alt", "%" }, { "Shift", "+" }
         };
 
+        /// <summary>
+        /// The code formats of the files whose code is globalized, by their extensions.
+        /// </summary>
+        private static readonly Dictionary<string, CodeFormat> CodeFileFormats = new Dictionary<string, CodeFormat>(StringComparer.OrdinalIgnoreCase)
+        {
+            { ".cs", CodeFormat.CSMsaaPlayback }, { ".vb", CodeFormat.VBMsaaPlayback }, { ".cpp", CodeFormat.NativeCppMsaaPlayback }, { ".h", CodeFormat.NativeCppMsaaPlayback }
+        };
+
         internal CodeGlobalizer _codeGlobalizer = new CodeGlobalizer();
         internal RpfRecordedStepCollection _recordedSteps = new RpfRecordedStepCollection();
         private GeneratorOptions _generatorOptions;
+        internal string _codeFile;
+        internal string _modulesInfoFile;
+        private Thread _resourceKeyDatabaseThread;
 
         #endregion
 
         #region Constructor, lifetime
 
         /// <summary>
-        /// A generator with the default options; RpfActivator creates it.
+        /// A generator with the default options and the pseudo-localization table of PseudoLoc.xml beside RPF.exe; RpfActivator creates it.
         /// </summary>
         public NativeCodeGenerator()
         {
             GeneratorOptions = new GeneratorOptions();
+            CodeGlobalizer.BuildPseudoLocTable(Path.Combine(ApplicationDirectory, PseudoLocFileName));
         }
 
         /// <summary>
@@ -83,6 +102,14 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
         /// </summary>
         internal static bool QueryIdsOnly { get; set; }
 
+        /// <summary>
+        /// RPF.exe's directory, where its files are.
+        /// </summary>
+        private static string ApplicationDirectory
+        {
+            get { return Path.GetDirectoryName(typeof(NativeCodeGenerator).Assembly.Location); }
+        }
+
         #endregion
 
         #region Code generation
@@ -93,6 +120,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
         public string GenerateCode(RpfRecordedStepCollection recordedSteps)
         {
             _recordedSteps = recordedSteps;
+            StartLoadingResourceKeyDatabase();
             using (UICodeGlobalizerForm form = new UICodeGlobalizerForm(this, recordedSteps, false))
             {
                 form.StartSetResourceKeysDatabaseInfoThread();
@@ -121,8 +149,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             for (int i = 0; i < steps.Count; i++)
             {
                 RecordedStep step = steps[i];
-                IRpfElementInfo element = 0 < step.MsaaElements.Count ? (IRpfElementInfo)step.MsaaElements[0] : new VoidElementInfo();
-                string queryId = language.Literal((element.QueryId ?? "").Replace("\0", ""));
+                IRpfElementInfo element = ElementOf(step);
+                string queryId = language.Literal(QueryIdOf(element));
                 if (inRegion)
                 {
                     string name;
@@ -189,11 +217,204 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             }
 
             string generatedCode = code.ToString();
+            if (options.GenerateGlobalizedCode)
+            {
+                string resourceKeys;
+                generatedCode = Globalize(language, steps, generatedCode, out resourceKeys);
+                generatedCode = generatedCode.Insert(options.GeneratePrologEpilog && !QueryIdsOnly ? language.Header.Length : 0, resourceKeys);
+            }
+            if (options.DumpModulesInfo)
+            {
+                WriteModulesInfo(Path.Combine(Environment.CurrentDirectory, ModulesInfoFileName));
+            }
             if (0 < generatedCode.Length)
             {
                 PlaceOnClipboard(generatedCode);
             }
             return generatedCode;
+        }
+
+        #endregion
+
+        #region Globalization
+
+        /// <summary>
+        /// Shows the generator's dialog for globalizing the code of a file with its modules-info file and returns the
+        /// globalized code (null when cancelled).
+        /// </summary>
+        public string GlobalizeCodeFromFile(string codeFile, string modulesInfoFile)
+        {
+            _codeFile = codeFile;
+            _modulesInfoFile = modulesInfoFile;
+            StartLoadingResourceKeyDatabase();
+            using (UICodeGlobalizerForm form = new UICodeGlobalizerForm(this, null, true))
+            {
+                form.StartSetResourceKeysDatabaseInfoThread();
+                form.ShowDialog();
+                return form._generatedCode;
+            }
+        }
+
+        /// <summary>
+        /// The code of the file with its FromPartialQueryId literals globalized for the modules of its modules-info file,
+        /// also placed on the clipboard. The file's extension gives its format, else the options do.
+        /// </summary>
+        internal string GlobalizeCodeFromFileInternal()
+        {
+            List<string> loadedModules;
+            string targetProcessName;
+            string mainModulePath;
+            CodeGlobalizer.ReadModulesInfoFromFile(_modulesInfoFile, out loadedModules, out targetProcessName, out mainModulePath);
+
+            CodeFormat codeFormat;
+            if (!CodeFileFormats.TryGetValue(Path.GetExtension(_codeFile), out codeFormat))
+            {
+                codeFormat = _generatorOptions.CodeFormat;
+            }
+            _codeGlobalizer._codeFormat = codeFormat;
+            _codeGlobalizer.ClearGlobalizationTables();
+            string globalizedCode = _codeGlobalizer.GlobalizeExistingCode(File.ReadAllText(_codeFile), new string[] { FromPartialQueryId },
+                ParametersToGlobalize, loadedModules, targetProcessName, mainModulePath);
+            if (!string.IsNullOrEmpty(globalizedCode))
+            {
+                PlaceOnClipboard(globalizedCode);
+            }
+            return globalizedCode;
+        }
+
+        /// <summary>
+        /// The code with the steps' QueryIds globalized: the texts of ParametersToGlobalize searched where the options say,
+        /// the QueryIds rebuilt on the resource keys found, whose declarations come apart in resourceKeys. XML takes the keys
+        /// into its QueryIds in the globalizer's element identification form, {key}, and its declarations as text.
+        /// </summary>
+        private string Globalize(PlaybackLanguage language, List<RecordedStep> steps, string code, out string resourceKeys)
+        {
+            GeneratorOptions options = _generatorOptions;
+            bool xml = CodeFormat.XmlMsaaPlayback == options.CodeFormat;
+            _codeGlobalizer._codeFormat = xml ? CodeFormat.ElementIdentificationFormat : options.CodeFormat;
+            _codeGlobalizer.ClearGlobalizationTables();
+            for (int i = 0; i < steps.Count; i++)
+            {
+                string queryId = "\"" + language.Escaped(QueryIdOf(ElementOf(steps[i]))) + "\"";
+                _codeGlobalizer.UpdateResourceStringInfoTable(steps[i], queryId, i, ParametersToGlobalize, steps[i].TargetProcessName, steps[i].LoadedFileNames);
+            }
+
+            string endOfResourceKeys;
+            string globalizedCode = _codeGlobalizer.GlobalizeCode(code, options.SearchDirectory, options.SearchStrategy, options.ResourceType, out endOfResourceKeys);
+            _codeGlobalizer._codeFormat = options.CodeFormat;
+
+            int end = globalizedCode.IndexOf(endOfResourceKeys, StringComparison.Ordinal);
+            resourceKeys = xml ? language.Escaped(globalizedCode.Substring(0, end)) : globalizedCode.Substring(0, end);
+            return globalizedCode.Substring(end + endOfResourceKeys.Length);
+        }
+
+        /// <summary>
+        /// Writes the target process, its main module's directory and the modules it had loaded, as the steps recorded them.
+        /// </summary>
+        private void WriteModulesInfo(string fileName)
+        {
+            List<string> loadedModules = new List<string>();
+            string targetProcessName = null;
+            string mainModulePath = null;
+            foreach (RecordedStep step in _recordedSteps)
+            {
+                targetProcessName = targetProcessName ?? step.TargetProcessName;
+                mainModulePath = mainModulePath ?? step.MainModulePath;
+                foreach (string module in step.LoadedFileNames ?? new string[0])
+                {
+                    if (!loadedModules.Contains(module))
+                    {
+                        loadedModules.Add(module);
+                    }
+                }
+            }
+            CodeGlobalizer.WriteModulesInfoToFile(fileName, loadedModules, targetProcessName, mainModulePath);
+        }
+
+        #endregion
+
+        #region Local resource key database
+
+        /// <summary>
+        /// Starts loading the local resource key database beside RPF.exe, once, on a background thread; the dialog shows it
+        /// when it is loaded, and the globalizer waits for it before it searches it.
+        /// </summary>
+        private void StartLoadingResourceKeyDatabase()
+        {
+            if (null != _resourceKeyDatabaseThread)
+            {
+                return;
+            }
+            string directory = ApplicationDirectory;
+            _codeGlobalizer._useResourceKeyDatabase = true;
+            _resourceKeyDatabaseThread = new Thread(delegate() { LoadResourceKeyDatabase(Path.Combine(directory, ResourceKeyDatabaseFileName), directory); });
+            _resourceKeyDatabaseThread.IsBackground = true;
+            _resourceKeyDatabaseThread.Start();
+        }
+
+        /// <summary>
+        /// Loads the database from its file; when the file is missing, or was made on another machine or for another
+        /// directory, builds it from the directory, optimizes it (with its progress dialogs), stamps and saves it.
+        /// </summary>
+        internal void LoadResourceKeyDatabase(string databaseFile, string initialDirectory)
+        {
+            ResourceKeysDatabase database = ReadResourceKeyDatabase(databaseFile);
+            if (null != database && Environment.MachineName == database.MachineName && initialDirectory == database.InitialDirectory)
+            {
+                CodeGlobalizer._resourceKeyDatabase = database;
+            }
+            else
+            {
+                database = CodeGlobalizer._resourceKeyDatabase;
+                database.InitialDirectory = initialDirectory;
+                _codeGlobalizer.BuildResourceKeyDatabase(_generatorOptions.ResourceType, null);
+                _codeGlobalizer.OptimizeResourceKeyDatabase();
+                database.Date = DateTime.Now;
+                database.MachineName = Environment.MachineName;
+                try
+                {
+                    using (FileStream stream = File.Create(databaseFile))
+                    {
+                        new BinaryFormatter().Serialize(stream, database);
+                    }
+                }
+                catch (IOException)
+                {
+                    // the directory cannot be written: the database is built again next time
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    // as above
+                }
+            }
+            _codeGlobalizer._useResourceKeyDatabase = true;
+            _codeGlobalizer._resourceKeyDatabaseLoaded.Set();
+        }
+
+        /// <summary>
+        /// The database saved in the file; null when there is none or it cannot be read.
+        /// </summary>
+        private static ResourceKeysDatabase ReadResourceKeyDatabase(string databaseFile)
+        {
+            if (!File.Exists(databaseFile))
+            {
+                return null;
+            }
+            try
+            {
+                using (FileStream stream = File.OpenRead(databaseFile))
+                {
+                    return new BinaryFormatter().Deserialize(stream) as ResourceKeysDatabase;
+                }
+            }
+            catch (IOException)
+            {
+                return null;
+            }
+            catch (SerializationException)
+            {
+                return null;
+            }
         }
 
         #endregion
@@ -293,6 +514,19 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
         #endregion
 
         #region Helpers
+
+        /// <summary>
+        /// The element of a step: its first MSAA element.
+        /// </summary>
+        private static IRpfElementInfo ElementOf(RecordedStep step)
+        {
+            return 0 < step.MsaaElements.Count ? (IRpfElementInfo)step.MsaaElements[0] : new VoidElementInfo();
+        }
+
+        private static string QueryIdOf(IRpfElementInfo element)
+        {
+            return (element.QueryId ?? "").Replace("\0", "");
+        }
 
         /// <summary>
         /// The statement that finds the element by its QueryId (a literal or a name) and calls the action with the arguments.

@@ -137,11 +137,19 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
         /// </summary>
         internal string Literal(string text)
         {
+            return string.Format(StringLiteral, Escaped(text));
+        }
+
+        /// <summary>
+        /// A text with the format's escapes, as it stands between the quotes of a literal.
+        /// </summary>
+        internal string Escaped(string text)
+        {
             for (int i = 0; i < Escapes.Length; i += 2)
             {
                 text = text.Replace(Escapes[i], Escapes[i + 1]);
             }
-            return string.Format(StringLiteral, text);
+            return text;
         }
 
         private PlaybackLanguage()

@@ -11,5 +11,10 @@ namespace MS.RecordPlaybackFramework
         /// Generates the playback code of the steps, as the user chooses, and returns it.
         /// </summary>
         string GenerateCode(RpfRecordedStepCollection recordedSteps);
+
+        /// <summary>
+        /// Globalizes the code of a file for the modules of its modules-info file, as the user chooses, and returns it.
+        /// </summary>
+        string GlobalizeCodeFromFile(string codeFile, string modulesInfoFile);
     }
 }

@@ -1444,6 +1444,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                     _nativeCodeGen._codeGlobalizer.SearchDirectoryTextBox = this.textBoxSearchDirectory;
                     _nativeCodeGen._codeGlobalizer.GlobalizationStatusStrip = this.statusStripGlobalization;
                 }
+
+                _generatedCode = _nativeCodeGen.GlobalizeCodeFromFileInternal();
             }
             else
             {
