@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.Remoting.Lifetime;
 using System.Windows.Forms;
 using MS.RecordPlaybackFramework;
+using MS.RecordPlaybackFramework.Extensions;
 using MS.RecordPlaybackFramework.RpfNativeCollector;
 
 namespace RPF
@@ -40,6 +41,11 @@ namespace RPF
             _rpfActivator = new RpfActivator(new Assembly[] { rpfAssembly }, rpfAssembly, rpfAssembly, false);
             _rpfRecorder = _rpfActivator.RpfRecorder;
             _rpfRecorder.RecordedStepsUpdated += new RecordedStepsUpdatedEventHandler(OnRecordedStepsUpdated);
+            if (UIAutomationExtensions.DebugMode)
+            {
+                // the collector records in the RPF AppDomain, which has debug mode of its own
+                _rpfActivator.RpfAppDomain.DoCallBack(EnableDebugMode);
+            }
             UpdateCommands();
         }
 
@@ -59,6 +65,7 @@ namespace RPF
             _commandPanel.AutoSize = true;
             _commandPanel.Controls.Add(_recordButton);
             _commandPanel.Controls.Add(_stopButton);
+            InitializeInspectorCommand();
 
             _stepsListView.Dock = DockStyle.Fill;
             _stepsListView.View = View.Details;
@@ -135,6 +142,40 @@ namespace RPF
             RecordedStep recordedStep = (RecordedStep)step;
             IRpfElementInfo element = 0 < recordedStep.MsaaElements.Count ? (IRpfElementInfo)recordedStep.MsaaElements[0] : new VoidElementInfo();
             return new ListViewItem(new string[] { recordedStep.ActionName, recordedStep.KeyModifiers, element.Name, element.QueryId });
+        }
+
+        #endregion
+
+        #region Inspector
+
+        private Button _inspectorButton;
+
+        /// <summary>
+        /// Adds "Inspector" to the commands.
+        /// </summary>
+        private void InitializeInspectorCommand()
+        {
+            _inspectorButton = new Button();
+            _inspectorButton.Text = "Inspector";
+            _inspectorButton.Click += new EventHandler(OnInspectorClick);
+            _commandPanel.Controls.Add(_inspectorButton);
+        }
+
+        /// <summary>
+        /// Opens an inspector over RPF's recording options: its MSAA / UIA choice holds for the next recording.
+        /// </summary>
+        private void OnInspectorClick(object sender, EventArgs e)
+        {
+            new UIElementLocator(_recordingOptions).Start();
+        }
+
+        #endregion
+
+        #region Debug mode
+
+        private static void EnableDebugMode()
+        {
+            UIAutomationExtensions.DebugMode = true;
         }
 
         #endregion

@@ -8,6 +8,7 @@ using System.Threading;
 using System.Runtime.InteropServices;
 
 using MS.RecordPlaybackFramework.Extensions;
+using Point = System.Drawing.Point;
 
 namespace MS.RecordPlaybackFramework.RpfNativeCollector
 {

@@ -266,5 +266,13 @@ namespace MS.RecordPlaybackFramework
         {
             get { return _rpfRecorder; }
         }
+
+        /// <summary>
+        /// Gets the RPF Application Domain the components run in.
+        /// </summary>
+        internal AppDomain RpfAppDomain
+        {
+            get { return _rpfAppDomain; }
+        }
     }
 }

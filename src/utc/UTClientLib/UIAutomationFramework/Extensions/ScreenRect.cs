@@ -36,7 +36,8 @@ namespace MS.RecordPlaybackFramework.Extensions
                     _edges[i].ShowInTaskbar = false;
                     _edges[i].StartPosition = FormStartPosition.Manual;
                     _edges[i].TopMost = true;
-                    _edges[i].CreateControl();
+                    // the handle Invoke needs: CreateControl makes none for a form not shown
+                    IntPtr handle = _edges[i].Handle;
                 }
                 ready.Set();
                 Application.Run();
