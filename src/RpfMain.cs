@@ -6,6 +6,7 @@ using System.Runtime.Remoting.Lifetime;
 using System.Windows.Forms;
 using MS.RecordPlaybackFramework;
 using MS.RecordPlaybackFramework.RpfNativeAggregator;
+using MS.RecordPlaybackFramework.Extensions;
 using MS.RecordPlaybackFramework.RpfNativeCollector;
 
 namespace RPF
@@ -43,6 +44,11 @@ namespace RPF
             _rpfRecorder = _rpfActivator.RpfRecorder;
             _rpfRecorder.RecordedStepsUpdated += new RecordedStepsUpdatedEventHandler(OnRecordedStepsUpdated);
             LoadDefaultAdvancedFilters();
+            if (UIAutomationExtensions.DebugMode)
+            {
+                // the collector records in the RPF AppDomain, which has debug mode of its own
+                _rpfActivator.RpfAppDomain.DoCallBack(EnableDebugMode);
+            }
             UpdateCommands();
         }
 
@@ -78,6 +84,7 @@ namespace RPF
             globalizeCodeFromFileButton.AutoSize = true;
             globalizeCodeFromFileButton.Click += new EventHandler(OnGlobalizeCodeFromFileClick);
             _commandPanel.Controls.Add(globalizeCodeFromFileButton);
+            InitializeInspectorCommand();
 
             _stepsListView.Dock = DockStyle.Fill;
             _stepsListView.View = View.Details;
@@ -240,6 +247,31 @@ namespace RPF
 
         #endregion
 
+        #region Inspector
+
+        private Button _inspectorButton;
+
+        /// <summary>
+        /// Adds "Inspector" to the commands.
+        /// </summary>
+        private void InitializeInspectorCommand()
+        {
+            _inspectorButton = new Button();
+            _inspectorButton.Text = "Inspector";
+            _inspectorButton.Click += new EventHandler(OnInspectorClick);
+            _commandPanel.Controls.Add(_inspectorButton);
+        }
+
+        /// <summary>
+        /// Opens an inspector over RPF's recording options: its MSAA / UIA choice holds for the next recording.
+        /// </summary>
+        private void OnInspectorClick(object sender, EventArgs e)
+        {
+            new UIElementLocator(_recordingOptions).Start();
+        }
+
+        #endregion
+
         #region Code generation
 
         private void OnGenerateCodeClick(object sender, EventArgs e)
@@ -279,6 +311,15 @@ namespace RPF
                     _rpfRecorder.LoadedCodeGenerator.GlobalizeCodeFromFile(codeFileDialog.FileName, modulesInfoFileDialog.FileName);
                 }
             }
+        }
+
+        #endregion
+
+        #region Debug mode
+
+        private static void EnableDebugMode()
+        {
+            UIAutomationExtensions.DebugMode = true;
         }
 
         #endregion
