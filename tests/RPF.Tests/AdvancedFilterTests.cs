@@ -21,7 +21,7 @@ namespace RPF.Tests
             return step;
         }
 
-        private static string[] Actions(RpfRecordedStepCollection steps)
+        internal static string[] Actions(RpfRecordedStepCollection steps)
         {
             string[] actions = new string[steps.Count];
             for (int i = 0; i < steps.Count; i++)

@@ -22,15 +22,6 @@ namespace RPF.Tests
             return step;
         }
 
-        private static string[] Actions(RpfRecordedStepCollection steps)
-        {
-            string[] actions = new string[steps.Count];
-            for (int i = 0; i < steps.Count; i++)
-            {
-                actions[i] = ((RecordedStep)steps[i]).ActionName;
-            }
-            return actions;
-        }
 
         private static T Find<T>(Control dialog, string name) where T : Control
         {
@@ -85,7 +76,7 @@ namespace RPF.Tests
             recorder.InitFinalizedRecordedStepsCollection(aggregator.ApplyRules(recorder.GetFinalizedRecordedSteps));
 
             Assert.Equal(new[] { "Key down", "Left button down", "Left button down", "Left button up", "Key up" },
-                Actions(recorder.GetFinalizedRecordedSteps));
+                AdvancedFilterTests.Actions(recorder.GetFinalizedRecordedSteps));
             aggregator.AdvancedFilters = null;
             Assert.Equal(5, aggregator.ApplyRules(recorder.GetFinalizedRecordedSteps).Count);
         }
@@ -110,11 +101,11 @@ namespace RPF.Tests
 
             Assert.All(events, e => Assert.True(e.AggregatorRulesApplied));
             Assert.Equal(new[] { 0, 1, 1, 1 }, events.ConvertAll(e => e.InsertIndex).ToArray());
-            Assert.Equal(new[] { "Key down" }, Actions(events[0].UpdatedSteps));
+            Assert.Equal(new[] { "Key down" }, AdvancedFilterTests.Actions(events[0].UpdatedSteps));
             Assert.Empty(events[1].UpdatedSteps);
-            Assert.Equal(new[] { "Left button down" }, Actions(events[2].UpdatedSteps));
-            Assert.Equal(new[] { "Left button down" }, Actions(events[3].UpdatedSteps));
-            Assert.Equal(new[] { "Key down", "Left button down" }, Actions(recorder.GetFinalizedRecordedSteps));
+            Assert.Equal(new[] { "Left button down" }, AdvancedFilterTests.Actions(events[2].UpdatedSteps));
+            Assert.Equal(new[] { "Left button down" }, AdvancedFilterTests.Actions(events[3].UpdatedSteps));
+            Assert.Equal(new[] { "Key down", "Left button down" }, AdvancedFilterTests.Actions(recorder.GetFinalizedRecordedSteps));
         }
 
         [Fact]
