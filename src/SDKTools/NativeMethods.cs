@@ -24,7 +24,6 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         internal const int WM_KEYDOWN = 0x0100;
         internal const int WM_KEYUP = 0x0101;
         internal const int WM_SYSKEYDOWN = 0x0104;
-        internal const int WM_SYSKEYUP = 0x0105;
         internal const int WM_MOUSEMOVE = 0x0200;
         internal const int WM_LBUTTONDOWN = 0x0201;
         internal const int WM_LBUTTONUP = 0x0202;
@@ -46,8 +45,6 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         internal const int SM_CYDRAG = 69;
 
         internal const uint WINEVENT_OUTOFCONTEXT = 0x0000;
-        internal const uint EVENT_MIN = 0x00000001;
-        internal const uint EVENT_MAX = 0x7FFFFFFF;
         internal const uint EVENT_OBJECT_SHOW = 0x8002;
         internal const uint EVENT_OBJECT_FOCUS = 0x8005;
         internal const uint EVENT_OBJECT_SELECTION = 0x8006;
