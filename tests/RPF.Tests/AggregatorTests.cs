@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using MS.RecordPlaybackFramework;
@@ -243,6 +244,85 @@ namespace RPF.Tests
                 dialog.InitializeDialog();
                 dialog.Shown += delegate { Find<Button>(dialog, buttonName).PerformClick(); };
                 return dialog.ShowDialog();
+            }
+        }
+
+        /// <summary>
+        /// Answers the modal windows that open on the test's thread as a user would: the file dialog with the file, a message with OK.
+        /// </summary>
+        private static Timer AnswerModalWindows(string fileName, List<string> messages)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 200;
+            List<Form> answered = new List<Form>();
+            timer.Tick += delegate
+            {
+                foreach (Form form in new List<Form>(Application.OpenForms.Cast<Form>()))
+                {
+                    if (form is UIAdvancedFilters || !form.Visible || answered.Contains(form))
+                    {
+                        continue;
+                    }
+                    answered.Add(form);
+                    ComboBox fileNameBox = AllControls(form).OfType<ComboBox>().FirstOrDefault(box => ComboBoxStyle.DropDown == box.DropDownStyle);
+                    if (null == fileNameBox)
+                    {
+                        messages.Add(form.Text);
+                        form.DialogResult = DialogResult.OK;
+                        continue;
+                    }
+                    fileNameBox.Text = fileName;
+                    AllControls(form).OfType<Button>().First(button => "Open" == button.Text).PerformClick();
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        private static IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in AllControls(child))
+                {
+                    yield return grandChild;
+                }
+            }
+        }
+
+        [Fact]
+        public void ARefusedFiltersFileLeavesNoFiltersAtStartAndTheDialogWithTheFiltersItHad()
+        {
+            string refused = Path.Combine(Path.GetTempPath(), "rpf-refused-" + Guid.NewGuid().ToString("N") + ".raf");
+            File.WriteAllText(refused, "<Root><KeyDownC FilteringQuery=\"STEP_C.ActionName=&quot;Key down&quot;\" OutputQuery=\"\" FilterType=\"Unary\" IsEnabled=\"True\" Group=\"\" ElementType=\"\" /></Root>");
+            List<string> messages = new List<string>();
+            try
+            {
+                using (AnswerModalWindows(refused, messages))
+                using (UIAdvancedFilters dialog = NewDialog())
+                {
+                    UIAdvancedFiltersSupport support = dialog.UIAdvancedFiltersSupport;
+                    AdvancedFilterCollection filters = support.AdvancedFilters;
+                    // under Mono a modal window may end at once after an earlier test's; Load is then clicked again
+                    for (int load = 0; load < 3 && 0 == messages.Count; load++)
+                    {
+                        support.OpenAdvancedFiltersFile();
+                    }
+                    Assert.Equal(new[] { "Invalid Advanced Filter" }, messages);
+                    Assert.Same(filters, support.AdvancedFilters);
+
+                    using (UIAdvancedFilters atStart = new UIAdvancedFilters())
+                    {
+                        atStart.UIAdvancedFiltersSupport.OpenAdvancedFiltersFile(refused);
+                        Assert.Null(atStart.UIAdvancedFiltersSupport.AdvancedFilters);
+                    }
+                }
+                Assert.Equal(new[] { "Invalid Advanced Filter", "Invalid Advanced Filter" }, messages);
+            }
+            finally
+            {
+                File.Delete(refused);
             }
         }
 

@@ -596,6 +596,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
         /// </summary>
         internal void OpenAdvancedFiltersFile()
         {
+            AdvancedFilterCollection previousFilters = _advancedFilters;
             try
             {
                 OpenFileDialog filePanel = new OpenFileDialog();
@@ -627,6 +628,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
                         MessageBoxButtons.OK, MessageBoxIcon.Error,
                         MessageBoxDefaultButton.Button1,
                         MessageBoxOptions.DefaultDesktopOnly);                    
+                    _advancedFilters = previousFilters;
                     return;
             }
             }
@@ -663,6 +665,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
                     MessageBoxButtons.OK, MessageBoxIcon.Error,
                     MessageBoxDefaultButton.Button1,
                     MessageBoxOptions.DefaultDesktopOnly);
+                _advancedFilters = null;
                 return;
             }
             UpdateAdvancedFilters(0);
