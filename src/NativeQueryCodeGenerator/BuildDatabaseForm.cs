@@ -49,6 +49,14 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             progressBarOptimizeDatabase.PerformStep();
 		}
 
+		/// <summary>
+		/// Ends the progress dialog by its result: Mono refuses Form.Close while another thread's modal dialog is active
+		/// </summary>
+		internal new void Close()
+		{
+			DialogResult = DialogResult.Cancel;
+		}
+
         #endregion // Public Methods
 
         #region Dispose
