@@ -1357,7 +1357,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             if (_mainModulePath != null)
             {
                 // keep only the directory of the main module
-                _mainModulePath = _mainModulePath.Substring(0, _mainModulePath.LastIndexOf('\\'));
+                _mainModulePath = _mainModulePath.Substring(0, _mainModulePath.LastIndexOf(Path.DirectorySeparatorChar));
             }
         }
 

@@ -74,11 +74,11 @@ namespace RPF.Tests
 
             Assert.Equal(
                 "using System;\nusing System.Threading;\nusing MS.RecordPlaybackFramework.Playback;\n\nclass RecordedSteps\n{\n" +
-                "\t#region QueryIds\n" +
-                "\tstatic QueryId qidFile = new QueryId(@\"" + FileMenu + "\");\n" +
-                "\tstatic QueryId qidTextEditor = new QueryId(@\"" + Editor + "\");\n" +
-                "\t#endregion QueryIds\n\n" +
                 "\tstatic void Main()\n\t{\n" +
+                "\t#region QueryIds\n" +
+                "\t\tQueryId qidFile = new QueryId(@\"" + FileMenu + "\");\n" +
+                "\t\tQueryId qidTextEditor = new QueryId(@\"" + Editor + "\");\n" +
+                "\t#endregion QueryIds\n\n" +
                 "\t\tPlayback.Click(Playback.FromPartialQueryId(qidFile), 10, 5);\n" +
                 "\t\tPlayback.TypeString(Playback.FromPartialQueryId(qidTextEditor), @\"s\", @\"Ctrl\");\n" +
                 "\t}\n}\n", code.Replace("\r\n", "\n"));

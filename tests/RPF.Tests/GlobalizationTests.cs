@@ -1,8 +1,13 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Resources;
+using System.Threading;
+using System.Windows.Forms;
 using System.Xml;
+using Microsoft.CSharp;
 using MS.RecordPlaybackFramework;
 using MS.RecordPlaybackFramework.Extensions;
 using MS.RecordPlaybackFramework.RpfNativeCodeGenerator;
@@ -73,7 +78,7 @@ namespace RPF.Tests
 
         [Theory]
         [InlineData(CodeFormat.CSMsaaPlayback, true, "\tstring resKeyFile = @\"" + Key + "\";",
-            "\tstatic QueryId qidFile = new QueryId(@\";Name = '{0}' && Role = 'window';Name = '{1}' && Role = 'menu item'\", new object[] { langNeutralNotepad, resKeyFile } );")]
+            "\t\tQueryId qidFile = new QueryId(@\";Name = '{0}' && Role = 'window';Name = '{1}' && Role = 'menu item'\", new object[] { langNeutralNotepad, resKeyFile } );")]
         [InlineData(CodeFormat.VBMsaaPlayback, true, "\tDim resKeyFile As String = \"" + Key + "\"",
             "\tPrivate qidFile As New QueryId(\";Name = '{0}' && Role = 'window';Name = '{1}' && Role = 'menu item'\", New Object() { langNeutralNotepad, resKeyFile } )")]
         [InlineData(CodeFormat.NativeCppMsaaPlayback, true, "\tResourceKey resKeyFile = L\"" + Key + "\";",
@@ -101,6 +106,23 @@ namespace RPF.Tests
             {
                 new XmlDocument().LoadXml(code);
             }
+            if (CodeFormat.CSMsaaPlayback.Equals(format))
+            {
+                Assert.Empty(CompileErrors(code));
+            }
+        }
+
+        /// <summary>
+        /// The errors of C# code compiled against the playback types as the generated code uses them.
+        /// </summary>
+        private static string[] CompileErrors(string code)
+        {
+            const string playback = "namespace MS.RecordPlaybackFramework.Playback {" +
+                "public class QueryId { public QueryId(string q) {} public QueryId(string q, object[] keys) {} }" +
+                "public class LanguageNeutralString { public LanguageNeutralString(string s) {} }" +
+                "public static class Playback { public static object FromPartialQueryId(QueryId q) { return q; } public static void Click(object e, int x, int y) {} } }";
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters(), playback, code);
+            return results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorNumber + " " + e.ErrorText).ToArray();
         }
 
         [Fact]
@@ -137,6 +159,39 @@ namespace RPF.Tests
         }
 
         [Fact]
+        public void ADatabaseProgressDialogClosesWhileTheGeneratorDialogIsOpen()
+        {
+            BuildDatabaseForm progress = new BuildDatabaseForm();
+            ManualResetEvent shown = new ManualResetEvent(false);
+            progress.Shown += delegate { shown.Set(); };
+            Thread progressThread = new Thread(delegate() { progress.ShowDialog(); });
+            progressThread.IsBackground = true;
+            progressThread.Start();
+            shown.WaitOne();
+
+            using (Form generatorDialog = new Form())
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+            {
+                DateTime giveUp = DateTime.Now.AddSeconds(5);
+                timer.Tick += delegate
+                {
+                    if (!progressThread.IsAlive || giveUp < DateTime.Now)
+                    {
+                        generatorDialog.Close();
+                    }
+                };
+                generatorDialog.Shown += delegate
+                {
+                    progress.BeginInvoke(new ProgressBarDelegate(progress.Close));
+                    timer.Start();
+                };
+                generatorDialog.ShowDialog();
+            }
+
+            Assert.True(progressThread.Join(5000));
+        }
+
+        [Fact]
         public void CodeOfAFileIsGlobalizedInTheModulesOfItsModulesInfoFile()
         {
             NativeCodeGenerator generator = Generator(CodeFormat.VBMsaaPlayback, FileMenu);
@@ -144,8 +199,9 @@ namespace RPF.Tests
             generator._codeFile = Path.Combine(_folder, "RecordedSteps.vb");
             File.WriteAllText(generator._codeFile, generator.GenerateCodeInternal());
             generator._modulesInfoFile = Path.Combine(_folder, "RecordedSteps.ModulesInfo.xml");
-            string module = Path.Combine(_folder, "notepad.resx");
-            CodeGlobalizer.WriteModulesInfoToFile(generator._modulesInfoFile, new List<string> { module }, "notepad", null);
+            string module = Path.Combine(_folder, "NotePad.resx");
+            File.Move(Path.Combine(_folder, "notepad.resx"), module);
+            CodeGlobalizer.WriteModulesInfoToFile(generator._modulesInfoFile, new List<string> { module }, "notepad", _folder);
             Options(generator).SearchStrategy = SearchStrategies.InLoadedModules;
             Options(generator).CodeFormat = CodeFormat.CSMsaaPlayback;
 
@@ -156,8 +212,23 @@ namespace RPF.Tests
 
             string code = Code(generator.GlobalizeCodeFromFileInternal());
 
-            Assert.Contains("\tDim resKeyFile As String = \"RKB1[notepad];File;ManagedString;$DIR/notepad.resx;notepad;FileMenu\"\n", code);
+            Assert.Contains("\tDim resKeyFile As String = \"RKB1[notepad];File;ManagedString;$./notepad.resx;NotePad;FileMenu\"\n", code);
             Assert.Contains("Playback.Click(Playback.FromPartialQueryId(\";Name = '{0}' && Role = 'window';Name = '{1}' && Role = 'menu item'\", New String() { langNeutralNotepad, resKeyFile } ), 1, 2)\n", code);
+        }
+
+        [Fact]
+        public void TheSearchInBoxCompletesPathsWithTabAndKeepsTheFullPathItShortens()
+        {
+            string longDirectory = Directory.CreateDirectory(Path.Combine(_folder, new string('a', 40))).FullName;
+            DirectoryTextBox box = new DirectoryTextBox(75);
+
+            box.Text = Path.Combine(_folder, "aa");
+            box.Text += "\t";
+            Assert.Equal(longDirectory, box._actualPath);
+            Assert.Contains("...", box.Text);
+
+            box.Text = Path.Combine(longDirectory, "typed");
+            Assert.Equal(Path.Combine(longDirectory, "typed"), box._actualPath);
         }
 
         [Fact]

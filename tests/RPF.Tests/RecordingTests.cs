@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using MS.RecordPlaybackFramework.RpfNativeCollector;
 using Xunit;
@@ -35,6 +37,21 @@ namespace RPF.Tests
             Assert.Equal("OK", click.MsaaElements[0].Name);
             Assert.Equal(";Name => 'Print' && ClassName => '#32770';ControlId = '1';Role = 'push button'", click.MsaaElements[0].QueryId);
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, click.SnapshotBuffer.Take(4).ToArray());
+        }
+
+        [Fact]
+        public void AStepOnALiveProcessKeepsTheDirectoryOfItsMainModule()
+        {
+            using (Process process = Process.Start("sleep", "30"))
+            {
+                string mainModuleDirectory = Path.GetDirectoryName(process.MainModule.FileName);
+                RecordedStep[] steps = StandInDesktopFile.Record(PrintDialog.Replace("id='1' text='OK'", "id='1' pid='" + process.Id + "' text='OK'"),
+                    "<Move x='150' y='262'/><Down button='Left'/><Up button='Left'/>",
+                    new NativeCollectorRecordingOptions(), 1);
+                process.Kill();
+
+                Assert.Equal(mainModuleDirectory, Assert.Single(steps).MainModulePath);
+            }
         }
 
         [Fact]

@@ -1754,6 +1754,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                             {
                                 processNameStringInfoList[foundIndex]._searchString += resourceStringInfo._Phrases[0]._actualString
                                                                     + ",";
+                                processNameStringInfoList[foundIndex]._moduleName = originalQueryResourceFileName;
                             }
                         }
                     }
@@ -2434,9 +2435,9 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 string mainModulePath = resStringInfo._targetProcessMainModulePath.ToLower(CultureInfo.CurrentCulture);
                 bool isLoadedModule = IsLoadedModule(tmp5);
 
-                if (!mainModulePath.EndsWith("\\", StringComparison.Ordinal))
+                if (!mainModulePath.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal))
                 {
-                    mainModulePath += "\\";
+                    mainModulePath += Path.DirectorySeparatorChar;
                 }
                 int startIndex;
                 for (startIndex = 0; startIndex < mainModulePath.Length && startIndex < tmp5.Length; startIndex++)
@@ -2455,19 +2456,19 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                     int levelsDeep = -1;
                     for (startIndex = 0;
                          startIndex < mainModulePath.Length && startIndex != -1;
-                         levelsDeep++, startIndex = mainModulePath.IndexOf("\\", startIndex + 1, StringComparison.Ordinal))
+                         levelsDeep++, startIndex = mainModulePath.IndexOf(Path.DirectorySeparatorChar.ToString(), startIndex + 1, StringComparison.Ordinal))
                     {
                     }
 
                     if (levelsDeep < 1 && mainModulePath.Length == 0)
                     {
-                        tmp5 = tmp5.Insert(0, ".\\");
+                        tmp5 = tmp5.Insert(0, "." + Path.DirectorySeparatorChar);
                     }
                     else
                     {
                         while (0 < levelsDeep)
                         {
-                            tmp5 = tmp5.Insert(0, "..\\");
+                            tmp5 = tmp5.Insert(0, ".." + Path.DirectorySeparatorChar);
                             levelsDeep--;
                         }
                     }
@@ -3840,6 +3841,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             {
                 // Control is closing or closed. Progress is not relevant anymore.
             }
+            progressBarThread.Join();
 
             progressBarThread = new Thread(new ThreadStart(ShowProgressBarPassTwoThread));
             _showProgressBarThreadStarted.Reset();
@@ -3887,6 +3889,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             {
                 // Control is closing or closed. Progress is not relevant anymore.
             }
+            progressBarThread.Join();
         }
 
         internal void ShowProgressBarPassOneThread()

@@ -40,10 +40,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
         {
             { CodeFormat.CSMsaaPlayback, new PlaybackLanguage
             {
-                Header = "using System;\r\nusing System.Threading;\r\nusing MS.RecordPlaybackFramework.Playback;\r\n\r\nclass RecordedSteps\r\n{\r\n",
-                Body = "\tstatic void Main()\r\n\t{\r\n", Footer = "\t}\r\n}\r\n", Indent = "\t\t",
+                Header = "using System;\r\nusing System.Threading;\r\nusing MS.RecordPlaybackFramework.Playback;\r\n\r\nclass RecordedSteps\r\n{\r\n\tstatic void Main()\r\n\t{\r\n",
+                Body = "", Footer = "\t}\r\n}\r\n", Indent = "\t\t",
                 Comment = "// {0}", Sleep = "Thread.Sleep({0});",
-                Declaration = "\tstatic QueryId {0} = new QueryId({1});", QueryIdName = "qid{0}",
+                Declaration = "\t\tQueryId {0} = new QueryId({1});", QueryIdName = "qid{0}",
                 StringLiteral = "@\"{0}\"", Escapes = DoubledQuotes,
                 Find = "Playback.FromPartialQueryId({0})", Call = "Playback.{1}({0}, {2});",
                 FindScreenElement = "ScreenElement.FromPartialQueryId({0})", CallScreenElement = "{0}.{1}({2});",
@@ -70,11 +70,11 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             } },
             { CodeFormat.ManagedCppMsaaPlayback, new PlaybackLanguage
             {
-                Header = "using namespace System;\r\nusing namespace System::Threading;\r\nusing namespace MS::RecordPlaybackFramework::Playback;\r\n\r\nref class RecordedSteps\r\n{\r\n",
-                Body = "public:\r\n\tstatic void Main()\r\n\t{\r\n",
+                Header = "using namespace System;\r\nusing namespace System::Threading;\r\nusing namespace MS::RecordPlaybackFramework::Playback;\r\n\r\nref class RecordedSteps\r\n{\r\npublic:\r\n\tstatic void Main()\r\n\t{\r\n",
+                Body = "",
                 Footer = "\t}\r\n};\r\n\r\nint main()\r\n{\r\n\tRecordedSteps::Main();\r\n\treturn 0;\r\n}\r\n", Indent = "\t\t",
                 Comment = "// {0}", Sleep = "Thread::Sleep({0});",
-                Declaration = "\tstatic QueryId^ {0} = gcnew QueryId({1});", QueryIdName = "qid{0}",
+                Declaration = "\t\tQueryId^ {0} = gcnew QueryId({1});", QueryIdName = "qid{0}",
                 StringLiteral = "\"{0}\"", Escapes = Backslashes,
                 Find = "Playback::FromPartialQueryId({0})", Call = "Playback::{1}({0}, {2});",
                 FindScreenElement = "ScreenElement::FromPartialQueryId({0})", CallScreenElement = "{0}->{1}({2});",

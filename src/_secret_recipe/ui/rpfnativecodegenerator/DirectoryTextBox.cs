@@ -97,8 +97,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 				//
 				// all the remaining characters after the last \ sign are considered autocompletion candidates
 				//
-				_pattern = this.Text.Substring(this.Text.LastIndexOf("\\", StringComparison.Ordinal)+1, this.Text.Length - this.Text.LastIndexOf("\\", StringComparison.Ordinal)-1) + "*";
-				_currentDirectory = this.Text.Substring(0, this.Text.LastIndexOf("\\", StringComparison.Ordinal)+1);
+				_pattern = this.Text.Substring(this.Text.LastIndexOf(Path.DirectorySeparatorChar)+1, this.Text.Length - this.Text.LastIndexOf(Path.DirectorySeparatorChar)-1) + "*";
+				_currentDirectory = this.Text.Substring(0, this.Text.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				if (_pattern == null)
 				{
 					_pattern = "*";
@@ -226,7 +226,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 				int charactersToRemove = temp.Length-_maxLength+3;
 				for(int i=charactersToRemove;i<temp.Length;i++)
 				{
-					if (temp[i] == '\\')
+					if (temp[i] == Path.DirectorySeparatorChar)
 					{
 						//remove all the characters starting from the 4th one
 						charactersToRemove=i-3;
@@ -235,8 +235,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 				}
 				temp=temp.Remove(3,charactersToRemove);
 				temp = temp.Insert(3, "...");
+				_enableOnChanged = false;
 				this.Text = temp;
 				this.AppendText("");
+				_enableOnChanged = true;
 			}
 		}
 	}
