@@ -121,7 +121,7 @@ namespace RPF.Tests
                 "public class QueryId { public QueryId(string q) {} public QueryId(string q, object[] keys) {} }" +
                 "public class LanguageNeutralString { public LanguageNeutralString(string s) {} }" +
                 "public static class Playback { public static object FromPartialQueryId(QueryId q) { return q; } public static void Click(object e, int x, int y) {} } }";
-            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters(), playback, code);
+            CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { GenerateInMemory = true }, playback, code);
             return results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ErrorNumber + " " + e.ErrorText).ToArray();
         }
 
