@@ -55,6 +55,21 @@ namespace RPF.Tests
         }
     }
 
+    /// <summary>
+    /// A collector that, as the native one does, hands on one more step while it stops.
+    /// </summary>
+    internal class StepOnStopCollector : MarshalByRefObject, IRpfCollector
+    {
+        private AddStepHandler _addStep;
+
+        public void StartCollecting(AddStepHandler addStep, int[] targetProcessIds) { _addStep = addStep; }
+        public void StopCollecting() { _addStep(new KeyedStep(100)); }
+        public int[] GetTargetProcessIds() { return null; }
+        public void SetTargetProcessIds(int[] targetProcIds) { }
+        public object RecordingOptions { get; set; }
+        public string Name { get { return "Step on stop"; } }
+    }
+
     public class RecorderTests
     {
         private static RpfRecorder NewRecorder(StepsUpdatedSink sink)
@@ -113,6 +128,23 @@ namespace RPF.Tests
         }
 
         [Fact]
+        public void StopRecordingKeepsEveryStepHandedOnBeforeAndWhileItStops()
+        {
+            RpfRecorder recorder = new RpfActivator(new Assembly[] { typeof(RecorderTests).Assembly }, null, null, false).RpfRecorder;
+
+            for (int session = 0; session < 2; session++)
+            {
+                recorder.StartRecording(null);
+                for (int key = 0; key < 20; key++)
+                {
+                    recorder.AddStep(new KeyedStep(key));
+                }
+                recorder.StopRecording();
+                Assert.Equal(21, recorder.GetFinalizedRecordedSteps.Count);
+            }
+        }
+
+        [Fact]
         public void FinalizedStepsKeepTheirRules()
         {
             RpfRecorder recorder = NewRecorder(new StepsUpdatedSink());
@@ -129,6 +161,7 @@ namespace RPF.Tests
 
             recorder.InitFinalizedRecordedStepsCollection(null);
             Assert.Empty(recorder.GetFinalizedRecordedSteps);
+            Assert.Empty(new RpfRecordedStepCollection((RpfRecordedStepCollection)null));
         }
     }
 }

@@ -203,6 +203,7 @@ namespace MS.RecordPlaybackFramework
                         if (true == isMatch)
                         {
                             loadedCodeGenerator = (IRpfCodeGenerator)AppDomain.CurrentDomain.CreateInstanceAndUnwrap(codeGenerator.FullName, t.ToString());
+                            break;
                         }
                         else
                         {

@@ -271,7 +271,10 @@ namespace MS.RecordPlaybackFramework
         {
             try
             {
-                return Process.GetProcessById(processId).ProcessName;
+                using (Process process = Process.GetProcessById(processId))
+                {
+                    return process.ProcessName;
+                }
             }
             //This is thrown when the process is not found
             catch (ArgumentException)
@@ -299,7 +302,7 @@ namespace MS.RecordPlaybackFramework
             StringCollection loadedFileNames = new StringCollection();
             try
             {
-                Process process = Process.GetProcessById(processId);
+                using Process process = Process.GetProcessById(processId);
 
                 ProcessModuleCollection modules = process.Modules;
 
@@ -393,6 +396,7 @@ namespace MS.RecordPlaybackFramework
             // and starts it.
             /////
             _keepFinalizedRecordedStepsThread = true;
+            _processingFinalizedRecordedStepsStopped.Reset();
             Thread processingRecordedStepsThread = new Thread(new ThreadStart(ProcessFinalizedRecordedStepsThread));
             processingRecordedStepsThread.Start();
 
@@ -413,6 +417,12 @@ namespace MS.RecordPlaybackFramework
         /// </summary>
         public void StopRecording()
         {
+            //Stop the collectors' threads
+            foreach (IRpfCollector collector in _loadedCollectors)
+            {
+                collector.StopCollecting();
+            }
+
             // Instruct the thread for processing the RecordedSteps to stop,
             // and send a signal to stop waiting for queue events.
             _keepFinalizedRecordedStepsThread = false;
@@ -421,12 +431,6 @@ namespace MS.RecordPlaybackFramework
             // Blocks the thread until we are sure the thread for processing the RecordedSteps is 
             // done and no longer receiving any RecordedSteps.
             _processingFinalizedRecordedStepsStopped.WaitOne();
-            
-            //Stop the collectors' threads
-            foreach (IRpfCollector collector in _loadedCollectors)
-            {
-                collector.StopCollecting();
-            }
 
             _isRecording = false;
         }
@@ -491,7 +495,7 @@ namespace MS.RecordPlaybackFramework
 
             try
             {
-                while (_keepFinalizedRecordedStepsThread == true)
+                while (_keepFinalizedRecordedStepsThread == true || _queueForFinalizedSteps.Count > 0)
                 {
                     // Give time for others to run
                     Thread.Sleep(1);

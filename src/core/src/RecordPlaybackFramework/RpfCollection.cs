@@ -41,6 +41,10 @@ namespace MS.RecordPlaybackFramework
             {
                 _itemsList = new ArrayList(recorderCollection);
             }
+            else
+            {
+                _itemsList = new ArrayList();
+            }
         }
         #endregion c'tor
 
