@@ -681,14 +681,11 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
                 {
                     _uiAdvancedFiltersSupport.AdvancedFilters.VerifyAdvancedFilterCollectionValid();
                     DialogResult = DialogResult.OK;
+                    Close();
                 }
                 catch (InvalidAdvancedFilterException ex)
                 {
                     MessageBox.Show(ex.Message, "Invalid Advanced Filter", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
-                }
-                finally
-                {
-                    Close();
                 }
             }
         }

@@ -383,11 +383,11 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                     recordedStepOriginal = new RecordedStep(terms[0]._recordedStep);
                     if (outputStepName == TermStepName.STEP_A)
                     {
-                        recordedStepA = recordedStepOriginal;
+                        recordedStepA = new RecordedStep(recordedStepOriginal);
                     }
                     else if (outputStepName == TermStepName.STEP_B)
                     {
-                        recordedStepB = recordedStepOriginal;
+                        recordedStepB = new RecordedStep(recordedStepOriginal);
                     }
                     else 
                     {
@@ -719,7 +719,11 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
 
                 try
                 {
-                    ProcessFilteringQuery(validSteps, filteringQueryString);
+                    // Each clause on its own: a clause that doesn't match ends the query before the clauses after it
+                    foreach (string filteringClause in filteringQueryString.Split(new char[1]{'&'}))
+                    {
+                        ProcessFilteringQuery(validSteps, filteringClause);
+                    }
                 }
                 catch (InvalidAdvancedFilterException e)
                 {

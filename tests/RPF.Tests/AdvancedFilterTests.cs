@@ -73,6 +73,17 @@ namespace RPF.Tests
         }
 
         [Fact]
+        public void AWholeStepOutputIsNotChangedByTheClausesAfterIt()
+        {
+            RpfRecordedStepCollection result = Apply(
+                "STEP_A.ActionName=\"Left button down\"&STEP_B.ActionName=\"Left button up\"",
+                "STEP_A.ActionName=STEP_A.All&STEP_B.ActionName=\"Released\"",
+                Step("Left button down", "OK"), Step("Left button up", "OK"));
+
+            Assert.Equal(new[] { "Left button down", "Released" }, Actions(result));
+        }
+
+        [Fact]
         public void NullOutputQueryDeletesAndRelationsSelectTheSteps()
         {
             RecordedStep[] steps = { Step("Mouse move"), Step("Left button down"), Step("Key down") };
@@ -100,6 +111,7 @@ namespace RPF.Tests
             Assert.Throws<InvalidAdvancedFilterException>(() => Apply("STEP_A.ActionName=\"", null, step));
             Assert.Throws<InvalidAdvancedFilterException>(() => Apply("STEP_A.Size=\"big\"", null, step));
             Assert.Throws<InvalidAdvancedFilterException>(() => Apply("STEP_A.Child.ActionName=\"x\"", null, step));
+            Assert.Throws<InvalidAdvancedFilterException>(() => Apply("STEP_A.ActionName=\"x\"&STEP_C.ActionName=\"y\"", null, step));
             Assert.Throws<InvalidAdvancedFilterException>(() => Apply("STEP_A.ActionName=\"x\"", "STEP_C.ActionName=\"y\"", step));
         }
 

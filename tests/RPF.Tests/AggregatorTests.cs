@@ -327,6 +327,18 @@ namespace RPF.Tests
         }
 
         [Fact]
+        public void CloseWithAnInvalidFilterKeepsTheDialogOpen()
+        {
+            using (AnswerModalWindows(null, new List<string>()))
+            using (UIAdvancedFilters dialog = NewDialog())
+            {
+                dialog.UIAdvancedFiltersSupport.AdvancedFilters[0].OutputQuery = "STEP_C.ActionName=\"x\"";
+                Find<Button>(dialog, "buttonClose").PerformClick();
+                Assert.True(dialog.Visible);
+            }
+        }
+
+        [Fact]
         public void CloseWithValidFiltersHandsThemBackAndCancelDoesNot()
         {
             Assert.Equal(DialogResult.OK, ShowAndClick("buttonClose"));

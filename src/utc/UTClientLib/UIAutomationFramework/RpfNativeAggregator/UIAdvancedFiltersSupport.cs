@@ -608,7 +608,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
             }
             catch(System.IO.FileNotFoundException)
             {
-                _advancedFilters = null;
+                _advancedFilters = previousFilters;
                 MessageBox.Show("Can not load advanced filters - reading from file \"AdvancedFilters.raf\" failed",
                       "Load Advanced Filters error",
                       MessageBoxButtons.OK, MessageBoxIcon.Warning,
