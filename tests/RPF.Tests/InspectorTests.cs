@@ -104,6 +104,28 @@ namespace RPF.Tests
         }
 
         [Fact]
+        public void CtrlWinHomeShowsTheMenuOnTheInspectorsThreadAtTheCursor()
+        {
+            using (new StandInDesktopFile(PrintDialog, "<Key vk='17' down='true'/><Key vk='91' down='true'/><Key vk='36'/>"))
+            {
+                // the script starts once the inspector's hooks are in, after the menu is watched
+                UIElementLocator locator = new UIElementLocator(new NativeCollectorRecordingOptions());
+                locator.Start();
+                ContextMenuStrip menu = locator._inspectorForm.contextMenuStrip;
+                Thread shownOn = null;
+                menu.VisibleChanged += delegate { shownOn = shownOn ?? Thread.CurrentThread; };
+                PumpUntil(() => menu.Visible);
+
+                Assert.Same(Thread.CurrentThread, shownOn);
+                NativeMethods.POINT cursor;
+                NativeMethods.GetCursorPos(out cursor);
+                Assert.Equal(new System.Drawing.Point(cursor.x, cursor.y), menu.Location);
+                menu.Close();
+                CloseInspector(locator, -1);
+            }
+        }
+
+        [Fact]
         public void TechnologyChoiceReachesTheOptionsAndTheSearchAttributes()
         {
             using (new StandInDesktopFile(PrintDialog, "<Move x='150' y='262'/>"))

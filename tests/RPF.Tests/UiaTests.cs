@@ -81,6 +81,21 @@ namespace RPF.Tests
         }
 
         [Fact]
+        public void UiaFlagsOfAnElementTheBridgeCannotAnswerForAreFalse()
+        {
+            using (new StandInDesktopFile(OrdersAndPrint, ""))
+            {
+                AccessibleUia ok = AccessibleUia.FromPoint(540, 260);
+                Assert.Equal(new[] { false, true }, new[] { ok.IsEnabled, ok.IsControlElement });
+
+                // as RpfInterop makes for a null automation element
+                AccessibleUia none = new AccessibleUia(null);
+                Assert.Equal(new[] { false, false, false }, new[] { none.IsEnabled, none.IsControlElement, none.IsContentElement });
+                Assert.Equal(0, none.ProcessId);
+            }
+        }
+
+        [Fact]
         public void RpfInteropGivesTheUiaQueryIds()
         {
             using (new StandInDesktopFile(OrdersAndPrint, ""))

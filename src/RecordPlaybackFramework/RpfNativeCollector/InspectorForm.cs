@@ -432,9 +432,12 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                     int numTargetX = (windowRect.left + windowRect.right) / 2;
                     int numTargetY = (windowRect.top + windowRect.bottom) / 2;
                     NativeMethods.SetAbsoluteCursorPos(numTargetX, numTargetY);
-                    this.contextMenuStrip.Show();
-                    this.contextMenuStrip.SetBounds(numTargetX, numTargetY, 0, 0, BoundsSpecified.Location);
-                    this.contextMenuStrip.BringToFront();
+                    this.Invoke(new MethodInvoker(delegate
+                    {
+                        this.contextMenuStrip.Show();
+                        this.contextMenuStrip.SetBounds(numTargetX, numTargetY, 0, 0, BoundsSpecified.Location);
+                        this.contextMenuStrip.BringToFront();
+                    }));
                 }
             }
 
@@ -484,6 +487,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
 
             NativeMethods.UnhookWindowsHookEx(_hookHandleInspectorKeyboard);
             NativeMethods.UnhookWindowsHookEx(_hookHandleInspectorMouse);
+            GC.KeepAlive(hookFilterMethodKeyboard);
+            GC.KeepAlive(hookFilterMethodMouse);
         }
 
         private void OnInspectorFormClosing(object sender, FormClosingEventArgs e)

@@ -163,7 +163,6 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 return false;
             }
 
-            _rpfUiaManagedLoaded = true;
             try
             {
                 _rpfUiaManagedType = assembly.GetType("RPFUiaManaged.AccessibleUiaSupport");
@@ -212,6 +211,12 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 errorMessage = exception.ToString();
                 return false;
             }
+            catch (ArgumentNullException exception)
+            {
+                errorMessage = exception.ToString();
+                return false;
+            }
+            _rpfUiaManagedLoaded = true;
             return true;
         }
 
@@ -219,7 +224,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         {
             string exceptionMessage;
 
-            if (false == LoadRRPFUiaComponent(out exceptionMessage) || null == method)
+            if (false == LoadRRPFUiaComponent(out exceptionMessage) || (null == method && false == _rpfUiaUnmanagedLoaded))
             {
 
                 return null;
@@ -660,7 +665,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             get
             {
                 return InvokeRRPFUiaComponentMethod(ref _methodGetAccessKeyProperty,
-                    "AccessKeyProperty", new object[] { _automationElement }) as string;
+                    "GetAccessKeyProperty", new object[] { _automationElement }) as string;
             }
         }
 
@@ -713,8 +718,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         {
             get
             {
-                return (bool)InvokeRRPFUiaComponentMethod(ref _methodGetHasKeyboardFocusProperty,
-                    "GetHasKeyboardFocusProperty", new object[] { _automationElement });
+                return (bool)(InvokeRRPFUiaComponentMethod(ref _methodGetHasKeyboardFocusProperty,
+                    "GetHasKeyboardFocusProperty", new object[] { _automationElement }) ?? false);
             }
         }
 
@@ -732,8 +737,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         {
             get
             {
-                return (bool)InvokeRRPFUiaComponentMethod(ref _methodGetIsContentElementProperty,
-                    "GetIsContentElementProperty", new object[] { _automationElement });
+                return (bool)(InvokeRRPFUiaComponentMethod(ref _methodGetIsContentElementProperty,
+                    "GetIsContentElementProperty", new object[] { _automationElement }) ?? false);
 
             }
         }
@@ -742,8 +747,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         {
             get
             {
-                return (bool)InvokeRRPFUiaComponentMethod(ref _methodGetIsKeyboardFocusableProperty,
-                    "GetIsKeyboardFocusableProperty", new object[] { _automationElement });
+                return (bool)(InvokeRRPFUiaComponentMethod(ref _methodGetIsKeyboardFocusableProperty,
+                    "GetIsKeyboardFocusableProperty", new object[] { _automationElement }) ?? false);
             }
         }
 
@@ -751,8 +756,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         {
             get
             {
-                return (bool)InvokeRRPFUiaComponentMethod(ref _methodGetIsOffscreenProperty,
-                    "GetIsOffscreenProperty", new object[] { _automationElement });
+                return (bool)(InvokeRRPFUiaComponentMethod(ref _methodGetIsOffscreenProperty,
+                    "GetIsOffscreenProperty", new object[] { _automationElement }) ?? false);
             }
         }
 
@@ -760,8 +765,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         {
             get
             {
-                return (bool)InvokeRRPFUiaComponentMethod(ref _methodGetIsPasswordProperty,
-                    "GetIsPasswordProperty", new object[] { _automationElement });
+                return (bool)(InvokeRRPFUiaComponentMethod(ref _methodGetIsPasswordProperty,
+                    "GetIsPasswordProperty", new object[] { _automationElement }) ?? false);
             }
         }
 
@@ -815,8 +820,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         {
             get
             {
-                return (int) InvokeRRPFUiaComponentMethod(ref _methodGetProcessIdProperty,
-                    "GetProcessIdProperty", new object[] { _automationElement });
+                return (int)(InvokeRRPFUiaComponentMethod(ref _methodGetProcessIdProperty,
+                    "GetProcessIdProperty", new object[] { _automationElement }) ?? 0);
             }
         }
 
@@ -824,8 +829,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         {
             get
             {
-                return (bool) InvokeRRPFUiaComponentMethod(ref _methodGetIsControlElementProperty,
-                    "IsControlElementProperty", new object[] { _automationElement });
+                return (bool)(InvokeRRPFUiaComponentMethod(ref _methodGetIsControlElementProperty,
+                    "GetIsControlElementProperty", new object[] { _automationElement }) ?? false);
             }
         }
 
@@ -833,8 +838,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         {
             get
             {
-                return (bool) InvokeRRPFUiaComponentMethod(ref _methodGetIsEnabledProperty,
-                    "GetIsEnabledProperty", new object[] { _automationElement });
+                return (bool)(InvokeRRPFUiaComponentMethod(ref _methodGetIsEnabledProperty,
+                    "GetIsEnabledProperty", new object[] { _automationElement }) ?? false);
             }
         }
 

@@ -165,26 +165,26 @@ namespace MS.RecordPlaybackFramework.Extensions
         internal int Left
         {
             get { return _left; }
-            set { _left = value; }
+            set { _left = value; _width = _right - _left; _topLeft = new Point(_left, _top); }
         }
 
         internal int Top
         {
             get { return _top; }
-            set { _top = value; }
+            set { _top = value; _height = _bottom - _top; _topLeft = new Point(_left, _top); }
         }
 
 
         internal int Right
         {
             get { return _right; }
-            set { _right = value; }
+            set { _right = value; _width = _right - _left; }
         }
 
         internal int Bottom
         {
             get { return _bottom; }
-            set { _bottom = value; }
+            set { _bottom = value; _height = _bottom - _top; }
         }
 
         //
@@ -323,7 +323,7 @@ namespace MS.RecordPlaybackFramework.Extensions
                 // Attempt to load assembly given a simple file name
                 assembly = Assembly.Load(Path.ChangeExtension(assemblyFileName, null));
             }
-            catch(FileNotFoundException)
+            catch(IOException)
             {
                 // Attempt to load assembly given a fully qualified path
                 assembly = Assembly.LoadFrom(assemblyFileName);
