@@ -811,6 +811,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 }
 
                 parent = nextAcc;
+                child = 0;
             }
 
             return new MsaaElementInfo((IAccessible)parent, child);
@@ -880,7 +881,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 return this;
 
             // start at the selection????
-            object child = SafeMsaaSelection("SelectedSibling");
+            object child = accParent == _pAcc ? SafeMsaaSelection("SelectedSibling") : new MsaaElementInfo(accParent, 0).SafeMsaaSelection("SelectedSibling");
             if (child == null)
                 return this;
 
@@ -1342,7 +1343,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 return;
             }
 
-            _returnedHwndInGetWindowThread = _hWnd = IntPtr.Zero;
+            _hWnd = IntPtr.Zero;
             _levelOfAncestorWithHwnd = -1;
 
             uint getWindowHr = 0;
@@ -2587,7 +2588,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 string defaultControlIdString = _controlId.ToString(CultureInfo.InvariantCulture);
                 if (!_automationId.Equals(defaultControlIdString, StringComparison.InvariantCulture))
                 {
-                    _singleQueryId = "AutomationId = \'" + _automationId + "\'";
+                    _singleQueryId = "AutomationId = \'" + _automationId.Replace("\'","\'\'") + "\'";
                 }
                 else
                 {
@@ -2596,7 +2597,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             }
             else if (supportLanguageNeutralWindows && null != _controlName && 0 < _controlName.Length)
             {
-                _singleQueryId = "ControlName = \'" + _controlName + "\'";
+                _singleQueryId = "ControlName = \'" + _controlName.Replace("\'","\'\'") + "\'";
             }
             else if (supportLanguageNeutralWindows && useControlId && (0 < _controlId && _controlId != (int)_hWnd))
             {
@@ -2608,7 +2609,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 {
                     if (_htmlId != null)
                     {
-                        _singleQueryId = "HTML.Id = \'" + _htmlId + "\' && ";
+                        _singleQueryId = "HTML.Id = \'" + _htmlId.Replace("\'","\'\'") + "\' && ";
                         usedHtmlAttributes = true;
                     }
                 }
@@ -2627,22 +2628,22 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                     }
                     else if (_htmlOuterHTML != null)
                     {
-                        _singleQueryId = "HTML.OuterHTML = \'" + _htmlOuterHTML + "\' && ";
+                        _singleQueryId = "HTML.OuterHTML = \'" + _htmlOuterHTML.Replace("\'","\'\'") + "\' && ";
                         usedHtmlAttributes = true;
                     }
                     else if (_htmlInnerHTML != null)
                     {
-                        _singleQueryId = "HTML.InnerHTML = \'" + _htmlInnerHTML + "\' && ";
+                        _singleQueryId = "HTML.InnerHTML = \'" + _htmlInnerHTML.Replace("\'","\'\'") + "\' && ";
                         usedHtmlAttributes = true;
                     }
                     else if (_htmlOuterText != null)
                     {
-                        _singleQueryId = "HTML.OuterText = \'" + _htmlOuterText + "\' && ";
+                        _singleQueryId = "HTML.OuterText = \'" + _htmlOuterText.Replace("\'","\'\'") + "\' && ";
                         usedHtmlAttributes = true;
                     }
                     else if (_htmlInnerText != null)
                     {
-                        _singleQueryId = "HTML.IdInnerText = \'" + _htmlInnerText + "\' && ";
+                        _singleQueryId = "HTML.IdInnerText = \'" + _htmlInnerText.Replace("\'","\'\'") + "\' && ";
                         usedHtmlAttributes = true;
                     }
                 }

@@ -216,6 +216,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             _coordinatesAbsolute = recordedStep._coordinatesAbsolute;
             _time = recordedStep._time;
             _keyModifiers = recordedStep._keyModifiers;
+            if (recordedStep._additionalInfo != null)
+            {
+                _additionalInfo = (string[])recordedStep._additionalInfo.Clone();
+            }
             _parentWindowName = recordedStep._parentWindowName;
             _parentWindowClass = recordedStep._parentWindowClass;
             _parentWindowMsaaName = recordedStep._parentWindowMsaaName;
@@ -1050,7 +1054,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                         if (parentUiElement._hWnd == hDesktopWindow && uiElement != null && uiElement._pAcc != null)
                         {
                             AccessibleUia accessibleObject = (AccessibleUia)uiElement._pAcc;
-                            if (singleQueryId.StartsWith(delimiter + "AutomationId = '" + accessibleObject.AutomationId + "'"))
+                            if (singleQueryId.StartsWith(delimiter + "AutomationId = '" + (accessibleObject.AutomationId ?? "").Replace("'", "''") + "'"))
                             {
                                 dontUseAutomationId = false;
                             }
@@ -1148,7 +1152,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                     string automationId = uiaElement.AutomationId;
                     if (automationId != null && 0 < automationId.Length)
                     {
-                        delimiter = InsertStringWithUniqueDelimiter(delimiter, ref singleQueryId, "AutomationId = '" + automationId + "'");
+                        delimiter = InsertStringWithUniqueDelimiter(delimiter, ref singleQueryId, "AutomationId = '" + automationId.Replace("'", "''") + "'");
                         dontUseAutomationId = false;
                     }
                 }
@@ -1165,7 +1169,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 }
                 else if (_parentWindowMsaaName != null && _parentWindowMsaaName.Length > 0)
                 {
-                    parentWindowIdentificationLiteral += "AccessibleName = '" + _parentWindowMsaaName + "' && ";
+                    parentWindowIdentificationLiteral += "AccessibleName = '" + _parentWindowMsaaName.Replace("'", "''") + "' && ";
                 }
                 if (_parentWindowClass != null && _parentWindowClass.Length > 0)
                 {
@@ -1233,7 +1237,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 WindowInfo winInfo = new WindowInfo(hwndWindowIter);
                 if (winInfo.Name != null && 0 < winInfo.Name.Length)
                 {
-                    windowClassQuery = windowClassQuery + "Name = '" + winInfo.Name + "'";
+                    windowClassQuery = windowClassQuery + "Name = '" + winInfo.Name.Replace("'", "''") + "'";
                     if (winInfo.Class != null && 0 < winInfo.Class.Length)
                     {
                         windowClassQuery = windowClassQuery + " && ClassName = '" + FixDynamicClassName(winInfo.Class) + "'";
@@ -1247,6 +1251,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
 
                     delimiter = InsertStringWithUniqueDelimiter(delimiter, ref singleQueryIdWindow, windowClassQuery);
                 }
+                winInfo.Dispose();
 
                 hwndWindowIter = NativeMethods.GetAncestor(hwndWindowIter, NativeMethods.GA_PARENT);
             }
@@ -1295,6 +1300,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                     {
                         stopComparingWindows = true;
                     }
+                    window.Dispose();
 
                     bool hasId = false;
                     hasId = element.UpdateAutomationId();
@@ -1460,6 +1466,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 {
                     _parentWindowName = null;
                 }
+                window.Dispose();
 
                 hAncestor = NativeMethods.GetAncestor(_hWndParentWindow, NativeMethods.GA_PARENT);
                 if (_parentWindowName != null && _parentWindowName.Length > 0)

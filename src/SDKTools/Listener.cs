@@ -60,12 +60,13 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         #endregion
 
         /// <summary>
-        /// A raw info with the key modifiers held when it happened.
+        /// A raw info with the time it happened and the key modifiers held then.
         /// </summary>
         private class QueuedRawInfo
         {
             internal ListenerRawInfo _rawInfo;
             internal string _keyModifiers;
+            internal DateTime _time = DateTime.Now;
 
             internal QueuedRawInfo(ListenerRawInfo rawInfo, string keyModifiers)
             {
@@ -117,6 +118,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             _hookThread.SetApartmentState(ApartmentState.STA);
             _hookThread.Start();
             _hooksInstalled.WaitOne();
+            _hooksInstalled.Close();
 
             if (_hooksFailed)
             {
@@ -196,12 +198,14 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 NativeMethods.MSLLHOOKSTRUCT hookStruct = (NativeMethods.MSLLHOOKSTRUCT)
                     Marshal.PtrToStructure(lParam, typeof(NativeMethods.MSLLHOOKSTRUCT));
                 long messageId = wParam.ToInt64();
+                // the left button as the processing counts it: swapped buttons are turned back unless the physical ones are asked for
+                bool swapped = 0 != NativeMethods.GetSystemMetrics(NativeMethods.SM_SWAPBUTTON) && !_recordingOptions.RecordPhysicalMouseButtons;
 
-                if (NativeMethods.WM_LBUTTONDOWN == messageId)
+                if ((swapped ? NativeMethods.WM_RBUTTONDOWN : NativeMethods.WM_LBUTTONDOWN) == messageId)
                 {
                     _leftButtonDown = true;
                 }
-                else if (NativeMethods.WM_LBUTTONUP == messageId)
+                else if ((swapped ? NativeMethods.WM_RBUTTONUP : NativeMethods.WM_LBUTTONUP) == messageId)
                 {
                     _leftButtonDown = false;
                 }
@@ -294,7 +298,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
 
         private static bool IsKeyDown(Keys key)
         {
-            return 0 != (NativeMethods.GetKeyState((int)key) & 0x8000);
+            return 0 != (NativeMethods.GetAsyncKeyState((int)key) & 0x8000);
         }
 
         #endregion
@@ -332,7 +336,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                     }
                     else if (NativeMethods.HookType.WH_MOUSE_LL == queued._rawInfo._hookType)
                     {
-                        ProcessMouse(queued._rawInfo, queued._keyModifiers);
+                        ProcessMouse(queued._rawInfo, queued._keyModifiers, queued._time);
                     }
                     else
                     {
@@ -350,7 +354,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             }
         }
 
-        private void ProcessMouse(ListenerRawInfo rawInfo, string keyModifiers)
+        private void ProcessMouse(ListenerRawInfo rawInfo, string keyModifiers, DateTime now)
         {
             long messageId = rawInfo._messageId;
 
@@ -368,7 +372,6 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             {
                 case NativeMethods.WM_LBUTTONDOWN:
                 {
-                    DateTime now = DateTime.Now;
                     bool doubleClick = _recordingOptions.UnderstandDoubleClick
                         && _leftDownCanDoubleClick
                         && (now - _leftDownTime).TotalMilliseconds <= NativeMethods.GetDoubleClickTime()

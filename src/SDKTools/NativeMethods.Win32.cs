@@ -97,6 +97,9 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
         internal static extern short GetKeyState(int nVirtKey);
 
         [DllImport("user32.dll")]
+        internal static extern short GetAsyncKeyState(int vKey);
+
+        [DllImport("user32.dll")]
         internal static extern int GetSystemMetrics(int nIndex);
 
         [DllImport("user32.dll")]

@@ -383,6 +383,12 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             return (short)(CurrentDesktop.IsKeyDown(nVirtKey) ? 0x8000 : 0);
         }
 
+        internal static short GetAsyncKeyState(int vKey)
+        {
+            // the described desktop keeps one key state, not one per thread
+            return GetKeyState(vKey);
+        }
+
         internal static int GetSystemMetrics(int nIndex)
         {
             switch (nIndex)

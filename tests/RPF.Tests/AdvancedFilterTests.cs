@@ -61,6 +61,17 @@ namespace RPF.Tests
         }
 
         [Fact]
+        public void OutputStepsKeepTheAdditionalInfoOfTheStepTheyCopy()
+        {
+            RpfRecordedStepCollection result = Apply(
+                "STEP_A.ActionName=\"Key down\"",
+                "STEP_A.ActionName=STEP_A.All&STEP_A.ActionName=\"Type\"",
+                new RecordedStep((MsaaElementInfo)null, "Key down", new Point(), DateTime.Now, "Shift", new[] { "H" }));
+
+            Assert.Equal(new[] { "H" }, ((RecordedStep)result[0]).AdditionalInfo());
+        }
+
+        [Fact]
         public void BinaryFilterMergesTwoStepsIntoOne()
         {
             RpfRecordedStepCollection result = Apply(

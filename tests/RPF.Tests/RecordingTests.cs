@@ -71,6 +71,16 @@ namespace RPF.Tests
         }
 
         [Fact]
+        public void SwappedButtonsDragWithTheLogicalLeftButton()
+        {
+            RecordedStep[] steps = StandInDesktopFile.Record(PrintDialog,
+                "<Move x='150' y='140'/><Down button='Right'/><Move x='160' y='141'/><Move x='170' y='142'/><Up button='Right'/>",
+                new NativeCollectorRecordingOptions(), 5, "swapButtons='true'");
+
+            Assert.Equal(new[] { "Left button down", "Start dragging", "Mouse move", "Mouse move", "Stop dragging" }, Actions(steps));
+        }
+
+        [Fact]
         public void KeysAreRecordedOnTheFocusedElementWithTheirModifiers()
         {
             NativeCollectorRecordingOptions options = new NativeCollectorRecordingOptions();

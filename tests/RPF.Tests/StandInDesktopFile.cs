@@ -13,9 +13,9 @@ namespace RPF.Tests
     {
         private readonly string _path = Path.Combine(Path.GetTempPath(), "rpf-desktop-" + Guid.NewGuid().ToString("N") + ".xml");
 
-        internal StandInDesktopFile(string windows, string input)
+        internal StandInDesktopFile(string windows, string input, string desktopAttributes = "")
         {
-            File.WriteAllText(_path, "<Desktop>" + windows + "<Input pause=\"20\">" + input + "</Input></Desktop>");
+            File.WriteAllText(_path, "<Desktop " + desktopAttributes + ">" + windows + "<Input pause=\"20\">" + input + "</Input></Desktop>");
             Environment.SetEnvironmentVariable("RPF_DESKTOP", _path);
         }
 
@@ -29,9 +29,9 @@ namespace RPF.Tests
         /// Records the desktop's input as RpfMain does (RpfActivator over RPF, the collector's options set
         /// before Record) until the steps expected have come, then stops and gives the finalized steps.
         /// </summary>
-        internal static RecordedStep[] Record(string windows, string input, NativeCollectorRecordingOptions options, int expectedSteps)
+        internal static RecordedStep[] Record(string windows, string input, NativeCollectorRecordingOptions options, int expectedSteps, string desktopAttributes = "")
         {
-            using (new StandInDesktopFile(windows, input))
+            using (new StandInDesktopFile(windows, input, desktopAttributes))
             {
                 Assembly rpf = typeof(RpfRecorder).Assembly;
                 RpfRecorder recorder = new RpfActivator(new Assembly[] { rpf }, rpf, rpf, false).RpfRecorder;

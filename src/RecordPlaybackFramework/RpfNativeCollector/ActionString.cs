@@ -199,7 +199,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
 
             ResourceManager rm = new ResourceManager("RPF.RpfMain", Assembly.GetExecutingAssembly());
 
-            CultureInfo ci = Thread.CurrentThread.CurrentCulture;
+            CultureInfo ci = Thread.CurrentThread.CurrentUICulture;
 
             _leftButtonDown = rm.GetString("LeftButtonDown", ci);
             _leftButtonUp = rm.GetString("LeftButtonUp", ci);
