@@ -1,8 +1,10 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
@@ -229,6 +231,43 @@ namespace RPF.Tests
 
             box.Text = Path.Combine(longDirectory, "typed");
             Assert.Equal(Path.Combine(longDirectory, "typed"), box._actualPath);
+        }
+
+        [Fact]
+        public void EveryDelimitedStringIsGlobalized()
+        {
+            string code = Generator(CodeFormat.CSMsaaPlayback)._codeGlobalizer.GlobalizeStrings(";File;Notepad", null, null, null);
+
+            Assert.Contains("\tresKeyFile = \"" + Key + "\";\n", Code(code));
+        }
+
+        [Fact]
+        public void AnInfKeyOfTheLocalDatabaseKeepsItsType()
+        {
+            NativeCodeGenerator generator = Generator(CodeFormat.CSMsaaPlayback, FileMenu);
+            Options(generator).SearchStrategy = SearchStrategies.InLocalDatabase;
+            CodeGlobalizer._resourceKeyDatabase.InitialDirectory = _folder;
+            ((ArrayList)typeof(CodeGlobalizer).GetField("_resourceKeysList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Add(";File;INFString;" + Path.Combine(_folder, "setup.inf") + ";setup;FileMenu");
+            generator._codeGlobalizer.OptimizeResourceKeyDatabase();
+            generator._codeGlobalizer._useResourceKeyDatabase = true;
+            generator._codeGlobalizer._resourceKeyDatabaseLoaded.Set();
+
+            Assert.Contains("\tstring resKeyFile = @\";File;INFString;DIR/setup.inf;setup;FileMenu\";\n", Code(generator.GenerateCodeInternal()));
+        }
+
+        [Fact]
+        public void TheSearchInBoxCompletesWhatIsTypedAfterItShortenedThePath()
+        {
+            string longDirectory = Directory.CreateDirectory(Path.Combine(_folder, new string('a', 40), "typed")).Parent.FullName;
+            DirectoryTextBox box = new DirectoryTextBox(75);
+            box.Text = "\t";
+            Assert.Equal("", box.Text);
+
+            box.Text = longDirectory + Path.DirectorySeparatorChar;
+            box.Text += "ty";
+            box.Text += "\t";
+            Assert.Equal(Path.Combine(longDirectory, "typed"), box._actualPath);
+            Assert.Contains("...", box.Text);
         }
 
         [Fact]

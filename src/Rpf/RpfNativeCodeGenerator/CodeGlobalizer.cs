@@ -29,7 +29,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                                                     new string[] { "SdmDialogString", "f" },
                                                     new string[] { "SdmDialogItemString", "j" },
 						    new string[] { "OfficeString", "t" },
-                                                    new string[] { "INFString", "f" },
+                                                    new string[] { "INFString", "n" },
                                                     new string[] { "MsiString", "q" },
                                                     new string[] { "ManagedCTMenuString", "u"},
                                                     new string[] { "VersionString", "v"},
@@ -1658,6 +1658,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             }
             catch (FileNotFoundException)
             {
+                ProcessErrorMessages("Could not load " + nameOfResourceManagerBasic + ". The code won't be globalized" + "\r\n",
+                                                MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1,
+                                                MessageBoxOptions.DefaultDesktopOnly);
+                return;
             }
 
             this._resourceManagerBasicLoaded = true;
@@ -3344,7 +3348,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                 globalizedQueryIds += tmp + "\r\n";
             }
-            globalizedQueryIds.TrimEnd(new char[] {'\n', '\r'});
+            globalizedQueryIds = globalizedQueryIds.TrimEnd(new char[] {'\n', '\r'});
 
             return GlobalizeCode(globalizedQueryIds,
                                     CodeGlobalizer._codeGeneratorOptions.SearchDirectory,
@@ -3373,6 +3377,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             List<string> supportedPLPL = new List<string>();
             supportedPLPL.Add(globalizedOriginalQueryMarker);
 
+            ClearGlobalizationTables();
+
             foreach (string Fp in Fpl)
             {
                 char candDelim = ';';
@@ -3392,8 +3398,6 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                 string tmp = string.Format("\"{0}{1}='{2}'\"", candDelim, globalizedOriginalQueryMarker, Fp);
                 tmp += "&& Role = 'fake'";
-
-                ClearGlobalizationTables();
 
                 RecordedStep rs = new RecordedStep(null, "Globalization", new Point(), System.DateTime.Now);
                 rs.RecordingOptions = new NativeCollectorRecordingOptions();

@@ -415,6 +415,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             {
                 return null;
             }
+            catch (UnauthorizedAccessException)
+            {
+                return null;
+            }
         }
 
         #endregion

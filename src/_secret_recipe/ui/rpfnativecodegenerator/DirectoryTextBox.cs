@@ -70,6 +70,11 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 		internal string _actualPath;
 
 		/// <summary>
+		/// the characters of the actual path that the text shows as "..."
+		/// </summary>
+		private string _hiddenText;
+
+		/// <summary>
 		/// Constructor
 		/// </summary>
 		/// <param name="maxLength">the maximum length</param>
@@ -77,6 +82,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 		{
 			_maxLength = maxLength;
 			_enableOnChanged = true;
+			_pattern = "*";
+			_currentDirectory = "";
 		}
 
 		/// <summary>
@@ -89,6 +96,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 			{
 				return;
 			}
+			string text = (null != _hiddenText && this.Text.StartsWith(_actualPath.Substring(0, 3) + "...", StringComparison.Ordinal)) ? this.Text.Remove(3, 3).Insert(3, _hiddenText) : this.Text;
 			//
 			// auto-completion is enabled when we remove the tab character
 			//
@@ -97,14 +105,14 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 				//
 				// all the remaining characters after the last \ sign are considered autocompletion candidates
 				//
-				_pattern = this.Text.Substring(this.Text.LastIndexOf(Path.DirectorySeparatorChar)+1, this.Text.Length - this.Text.LastIndexOf(Path.DirectorySeparatorChar)-1) + "*";
-				_currentDirectory = this.Text.Substring(0, this.Text.LastIndexOf(Path.DirectorySeparatorChar)+1);
+				_pattern = text.Substring(text.LastIndexOf(Path.DirectorySeparatorChar)+1, text.Length - text.LastIndexOf(Path.DirectorySeparatorChar)-1) + "*";
+				_currentDirectory = text.Substring(0, text.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				if (_pattern == null)
 				{
 					_pattern = "*";
 				}
 
-				_actualPath = this.Text;
+				_actualPath = text;
 				FitTextToEditBox();
 				base.OnTextChanged( e );
 			}
@@ -166,6 +174,13 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 						_enableOnChanged = true;
 						return;
 					}
+					catch(UnauthorizedAccessException)
+					{
+						this.Text = this.Text.Trim('\t');
+						this.AppendText("");
+						_enableOnChanged = true;
+						return;
+					}
 				}
 
 				//
@@ -197,7 +212,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 				{
 					// there is no more possible candidates
 					// start enumerating again
-					this.Text = this.Text.Trim('\t');
+					this.Text = text.Trim('\t');
 					this.AppendText("");
 				}
 
@@ -216,7 +231,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 		internal void FitTextToEditBox()
 		{
 			string temp;
-			temp = this.Text;
+			temp = _actualPath;
+			_hiddenText = null;
 			//
 			// check if the string is longer than the maximum string length
 			//
@@ -233,6 +249,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 						break;
 					}
 				}
+				_hiddenText = temp.Substring(3, charactersToRemove);
 				temp=temp.Remove(3,charactersToRemove);
 				temp = temp.Insert(3, "...");
 				_enableOnChanged = false;

@@ -276,7 +276,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 this.groupBoxSearchStrategy.Enabled = true;
                 this.groupBoxParametersToGlobalize.Enabled = true;
                 this.checkBoxGeneratePSPSCode.Enabled = true;
-                this.checkBoxGeneratePSPSCode.Checked = IsCurrentOSPseudoLoc();
+                this.checkBoxGeneratePSPSCode.Checked = IsCurrentOSPseudoLoc() || _codeGeneratorOptions.PlocStyle == PlocStyles.Classic;
                 this.checkBoxUseEnvironmentalVariables.Enabled = true;
                 this.checkBoxUseEnvironmentalVariables.Checked = _codeGeneratorOptions.UseEnvironmentalVariables;
             }
@@ -1554,7 +1554,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             if (_codeGenerationThread != null)
             {
                 _codeGenerationThread.Abort();
-                _nativeCodeGen._codeGlobalizer._resourceManagerBasicLoaded = false; // easiest way to force it to reload and initialize
+                if (_nativeCodeGen._codeGlobalizer != null)
+                {
+                    _nativeCodeGen._codeGlobalizer._resourceManagerBasicLoaded = false; // easiest way to force it to reload and initialize
+                }
             }
             if (_setResourceKeysDatabaseInfoThread != null)
             {
