@@ -72,7 +72,7 @@ namespace MS.RecordPlaybackFramework
             partialQueryId = null;
             fullQueryId = null;
 
-            IAccessible accessible = (IAccessible)pAccObject;
+            IAccessible accessible = pAccObject;
 
             //If the specified element was invalid, we can't do anything
             if (null == accessible)
