@@ -327,12 +327,12 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 }
             }
 
-            int numX = windowRect.top;
-            int numY = windowRect.left;
-            int numPace = numTargetY - numX;
-            int numXPace = numTargetX - numY;
-            int numDeploy = (int)Math.Sqrt(numPace * numPace + numXPace * numXPace);
-            if (0 == numDeploy)
+            int numY = windowRect.top;
+            int numX = windowRect.left;
+            int numYPace = numTargetY - numY;
+            int numXPace = numTargetX - numX;
+            int numDistance = (int)Math.Sqrt(numYPace * numYPace + numXPace * numXPace);
+            if (0 == numDistance)
             {
                 return;
             }
@@ -341,13 +341,13 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             {
                 do
                 {
-                    numX = (windowRect.top + numPace * k / numDeploy);
-                    numY = windowRect.left + numXPace * k / numDeploy;
-                    NativeMethods.SetWindowPos(hWnd, NativeMethods.HWND_TOPMOST, numY, numX, 0, 0, NativeMethods.SWP_NOSIZE);
+                    numY = (windowRect.top + numYPace * k / numDistance);
+                    numX = windowRect.left + numXPace * k / numDistance;
+                    NativeMethods.SetWindowPos(hWnd, NativeMethods.HWND_TOPMOST, numX, numY, 0, 0, NativeMethods.SWP_NOSIZE);
                     Thread.Sleep(1);
                     k = (0 == pass ? k + forwardSpeed - 1 : k - bouncingSpeed + 1);
-                } while ((0 == pass && k <= numDeploy) || (1 == pass && bouncingDistance >= numDeploy - k));
-                k = numDeploy;
+                } while ((0 == pass && k <= numDistance) || (1 == pass && bouncingDistance >= numDistance - k));
+                k = numDistance;
             }
 
             if (0 == bouncingDistance)
