@@ -727,13 +727,13 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 PLPhrase.SetResourceWordAt(i, resWord);
             }
 
-            string tmpString1 = PLPhrase.ReconstructFromComponents();
+            string enuString = PLPhrase.ReconstructFromComponents();
 
             if (null == _codeGeneratorOptions || _codeGeneratorOptions.PlocStyle == PlocStyles.Classic)
             {
-                tmpString1 = ReplacePseudoLocCharactersWithEnu(tmpString1);
+                enuString = ReplacePseudoLocCharactersWithEnu(enuString);
             }
-            return tmpString1;
+            return enuString;
         }
 
         internal static string ReplacePseudoLocCharactersWithEnu(string inString)
@@ -1218,10 +1218,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 {
                     return;
                 }
-                Phrase tmp1 = new Phrase(resourceWord._internalString, false, true, true);
-                this._childComponents = (ArrayList)tmp1._childComponents.Clone();
-                this._baseResourseWord._internalString = tmp1._baseResourseWord._internalString;
-                this._baseResourseWord._resKeyClass = tmp1._baseResourseWord._resKeyClass;
+                Phrase phrase = new Phrase(resourceWord._internalString, false, true, true);
+                this._childComponents = (ArrayList)phrase._childComponents.Clone();
+                this._baseResourseWord._internalString = phrase._baseResourseWord._internalString;
+                this._baseResourseWord._resKeyClass = phrase._baseResourseWord._resKeyClass;
             }
 
             internal void ExtractLanguageNeutralStringsFromBase()
@@ -1942,10 +1942,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                         List<ResourceWord> resourceWords = new List<ResourceWord>();
                         foreach (string resKey in _resourceKeysList)
                         {
-                            string tmp1 = resKey.Split(new char[] { resKey[0] })[1];
-                            while (-1 != (position = baseString.IndexOf(tmp1, StringComparison.Ordinal)))
+                            string resKeyValue = resKey.Split(new char[] { resKey[0] })[1];
+                            while (-1 != (position = baseString.IndexOf(resKeyValue, StringComparison.Ordinal)))
                             {
-                                ResourceWord resourceWord = new ResourceWord(baseString.Substring(position, tmp1.Length),
+                                ResourceWord resourceWord = new ResourceWord(baseString.Substring(position, resKeyValue.Length),
                                                                              ResKeyClass.Simple, CreateUniqueHasCode());
                                 resourceWord._resourceWordKeys = new List<ResourceKeyInfo>();
 
@@ -1954,7 +1954,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                                 resourceWords.Add(resourceWord);
                                 
-                                baseString = baseString.Remove(position, tmp1.Length);
+                                baseString = baseString.Remove(position, resKeyValue.Length);
                                 baseString = baseString.Insert(position, "%" + index.ToString(CultureInfo.InvariantCulture));
                                 index++;
                             }
@@ -2076,10 +2076,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             {
                 endOfIndexOrder = resourceKey.IndexOf(dif, endOfIndexOrder + 1);
             }
-            string str1 = resourceKey.Substring(0, endOfIndexOrder);
+            string indexOrder = resourceKey.Substring(0, endOfIndexOrder);
             resourceKey = resourceKey.Remove(0, endOfIndexOrder);
 
-            string[] strings = str1.Split(new char[] { dif });
+            string[] strings = indexOrder.Split(new char[] { dif });
 
             if (null != name)
             {
@@ -2267,9 +2267,9 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 if(!isQueryPhraseEqualToResourcePhrase && (null != lnsStrings) && (0 < lnsStrings.Count))
                 {
                     bool isPresent = false;
-                    foreach (string tmp5 in lnsStrings)
+                    foreach (string lnsString in lnsStrings)
                     {
-                        if (tmp5.Length > 0)
+                        if (lnsString.Length > 0)
                         {
                             isPresent = true;
                             break;
@@ -2289,15 +2289,15 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                             if (!globalizeChildren)
                             {
-                                foreach (string tmp10 in lnsStrings)
+                                foreach (string lnsString in lnsStrings)
                                 {
-                                    string tmp12 = null;
+                                    string hash = null;
                                     if (PlocStyles.Classic != CodeGlobalizer._codeGeneratorOptions.PlocStyle)
                                     {
                                         //in plocized mode, even LNS word need hash to make sure it doesn't picks up wrong one
-                                        tmp12 = CreateUniqueHasCode();
+                                        hash = CreateUniqueHasCode();
                                     }
-                                    resStringInfo._Phrases[j]._childComponents.Add(new ResourceWord(tmp10, ResKeyClass.LanguageNeutral, tmp12));
+                                    resStringInfo._Phrases[j]._childComponents.Add(new ResourceWord(lnsString, ResKeyClass.LanguageNeutral, hash));
                                 }
                             }
 
@@ -2398,7 +2398,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 return null;
             }
             string resKeyValue = resKey;
-            string tmp5 = resKey.Split(new char[] { resKey[0] })[3].ToLower(CultureInfo.CurrentCulture);
+            string resourceFilePath = resKey.Split(new char[] { resKey[0] })[3].ToLower(CultureInfo.CurrentCulture);
 
             bool isEnvPathComposed = false;
             string envVarName = string.Empty;
@@ -2410,7 +2410,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 foreach (DictionaryEntry envVariable in _environmentVariables)
                 {
                     string currEnvValue = ((string)envVariable.Value).ToLower(CultureInfo.CurrentCulture);
-                    if (tmp5.StartsWith(currEnvValue, StringComparison.Ordinal) && (3 < currEnvValue.Length))
+                    if (resourceFilePath.StartsWith(currEnvValue, StringComparison.Ordinal) && (3 < currEnvValue.Length))
                     {
                         if (currEnvValue.Length > pathFragmentLength)
                         {
@@ -2424,9 +2424,9 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                 if (isEnvPathComposed)
                 {
-                    tmp5 = tmp5.Replace(envValue, "%" + envVarName + "%");
+                    resourceFilePath = resourceFilePath.Replace(envValue, "%" + envVarName + "%");
                     resKeyValue = resKeyValue.Replace(resKey[0] + resKey.Split(new char[] { resKey[0] })[3] + resKey[0],
-                                                        resKey[0] + tmp5 + resKey[0]);
+                                                        resKey[0] + resourceFilePath + resKey[0]);
                     resKeyValue = resKeyValue.Insert(0, "RKB1[]");
                     isEnvPathComposed = true;
                 }
@@ -2437,22 +2437,22 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 (1 < resStringInfo._targetProcessName.Length))
             {
                 string mainModulePath = resStringInfo._targetProcessMainModulePath.ToLower(CultureInfo.CurrentCulture);
-                bool isLoadedModule = IsLoadedModule(tmp5);
+                bool isLoadedModule = IsLoadedModule(resourceFilePath);
 
                 if (!mainModulePath.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal))
                 {
                     mainModulePath += Path.DirectorySeparatorChar;
                 }
                 int startIndex;
-                for (startIndex = 0; startIndex < mainModulePath.Length && startIndex < tmp5.Length; startIndex++)
+                for (startIndex = 0; startIndex < mainModulePath.Length && startIndex < resourceFilePath.Length; startIndex++)
                 {
-                    if (mainModulePath[startIndex] != tmp5[startIndex])
+                    if (mainModulePath[startIndex] != resourceFilePath[startIndex])
                     {
                         break;
                     }
                 }
 
-                tmp5 = tmp5.Substring(startIndex);
+                resourceFilePath = resourceFilePath.Substring(startIndex);
                 mainModulePath = mainModulePath.Substring(startIndex);
 
                 if (0 != startIndex)
@@ -2466,13 +2466,13 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                     if (levelsDeep < 1 && mainModulePath.Length == 0)
                     {
-                        tmp5 = tmp5.Insert(0, "." + Path.DirectorySeparatorChar);
+                        resourceFilePath = resourceFilePath.Insert(0, "." + Path.DirectorySeparatorChar);
                     }
                     else
                     {
                         while (0 < levelsDeep)
                         {
-                            tmp5 = tmp5.Insert(0, ".." + Path.DirectorySeparatorChar);
+                            resourceFilePath = resourceFilePath.Insert(0, ".." + Path.DirectorySeparatorChar);
                             levelsDeep--;
                         }
                     }
@@ -2480,21 +2480,21 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                 if (isLoadedModule)
                 {
-                    tmp5 = tmp5.Insert(0, "$");
+                    resourceFilePath = resourceFilePath.Insert(0, "$");
                 }
                 resKeyValue = resKeyValue.Replace(resKey[0] + resKey.Split(new char[] { resKey[0] })[3] + resKey[0],
-                                                    resKey[0] + tmp5 + resKey[0]);
+                                                    resKey[0] + resourceFilePath + resKey[0]);
                 resKeyValue = resKeyValue.Insert(0, "RKB1[" + resStringInfo._targetProcessName + "]");
             }
 
-            string str1 = resKey.Split(new char[] { resKey[0] })[1];
-            string str2 = ReplaceRN(str1);
-            str2 = ConvertPseudoLocStringToEnu(str2);
-            str2 = str2.Replace("\"", "'");
+            string resourceString = resKey.Split(new char[] { resKey[0] })[1];
+            string enuResourceString = ReplaceRN(resourceString);
+            enuResourceString = ConvertPseudoLocStringToEnu(enuResourceString);
+            enuResourceString = enuResourceString.Replace("\"", "'");
 
-            resKeyValue = resKeyValue.Replace(resKey[0] + str1 + resKey[0], resKey[0] + str2 + resKey[0]);
+            resKeyValue = resKeyValue.Replace(resKey[0] + resourceString + resKey[0], resKey[0] + enuResourceString + resKey[0]);
 
-            ResourceKeyInfo resKeyInfo = new ResourceKeyInfo(resKeyValue, str2);
+            ResourceKeyInfo resKeyInfo = new ResourceKeyInfo(resKeyValue, enuResourceString);
 
             return resKeyInfo;
         }
@@ -2720,23 +2720,23 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                                 }
                             }
 
-                            string[] tmp1 = resourceKey.Split(new char[] { resourceKey[0] });
+                            string[] resourceKeyParts = resourceKey.Split(new char[] { resourceKey[0] });
                             // Fix for HTMLString
-                            if (tmp1.Length < 5)
+                            if (resourceKeyParts.Length < 5)
                             {
                                 return;
                             }
 
                             foreach (SpecialResourceFile specialResourceFile in _specialResourceFiles)
                             {
-                                if (tmp1[3].Contains(specialResourceFile._fileName))
+                                if (resourceKeyParts[3].Contains(specialResourceFile._fileName))
                                 {
                                     currentRank += specialResourceFile._weight;
                                     break;
                                 }
                             }
 
-                            if (tmp1[3].StartsWith("$", StringComparison.Ordinal))
+                            if (resourceKeyParts[3].StartsWith("$", StringComparison.Ordinal))
                             {
                                 currentRank += _weightInLoadedModule;
                             }
@@ -2744,9 +2744,9 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                             string resourceFileName = null;
                             int pos;
 
-                            if (-1 != (pos = tmp1[3].LastIndexOf("\\", StringComparison.Ordinal)))
+                            if (-1 != (pos = resourceKeyParts[3].LastIndexOf("\\", StringComparison.Ordinal)))
                             {
-                                resourceFileName = tmp1[3].Substring(pos + 1);
+                                resourceFileName = resourceKeyParts[3].Substring(pos + 1);
                                 resourceFileName = resourceFileName.ToLower(CultureInfo.CurrentCulture);
                             }
 
@@ -2766,7 +2766,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
                             if ((null != resStringInfo._screenIdClassName) &&
                                 (resStringInfo._screenIdClassName.ToLower(CultureInfo.CurrentCulture).
-                                    Contains("winform")) && (tmp1[2] != "ManagedString"))
+                                    Contains("winform")) && (resourceKeyParts[2] != "ManagedString"))
                             {
                                 rankCollection.Add(0);
                             }
@@ -2778,14 +2778,14 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                             }
                             else
                             {
-                                string tmp3 = tmp1[3];
+                                string resourceFilePath = resourceKeyParts[3];
                                 pos = 0;
-                                while ((pos < tmp3.Length) && (-1 != pos))
+                                while ((pos < resourceFilePath.Length) && (-1 != pos))
                                 {
-                                    pos = tmp3.IndexOf("\\", pos + 1, StringComparison.Ordinal);
+                                    pos = resourceFilePath.IndexOf("\\", pos + 1, StringComparison.Ordinal);
                                     currentRank--;
                                 }
-                                if (((tmp1[2] == "NativeMenuString") || (tmp1[2] == "CTMenuString"))
+                                if (((resourceKeyParts[2] == "NativeMenuString") || (resourceKeyParts[2] == "CTMenuString"))
                                     && (null != resStringInfo._screenIdType) &&
                                     resStringInfo._screenIdType.ToLower(CultureInfo.CurrentCulture).Contains("menu"))
                                 {
@@ -2793,12 +2793,12 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                                 }
                                 if ((null != resStringInfo._screenIdType) && 
                                     !resStringInfo._screenIdType.ToLower(CultureInfo.CurrentCulture).Contains("menu")
-                                    && ((tmp1[2] == "NativeMenuString") || (tmp1[2] == "CTMenuString")))
+                                    && ((resourceKeyParts[2] == "NativeMenuString") || (resourceKeyParts[2] == "CTMenuString")))
                                 {
                                     currentRank -= _weightMatchingType;
                                 }
                                 if ((null == resStringInfo._screenIdType) && 
-                                    ((tmp1[2] == "Win32String") || (tmp1[2] == "Win32DialogString") || (tmp1[2] == "ManagedString")))
+                                    ((resourceKeyParts[2] == "Win32String") || (resourceKeyParts[2] == "Win32DialogString") || (resourceKeyParts[2] == "ManagedString")))
                                 {
                                     currentRank += _weightMatchingType;
                                 }
@@ -3142,17 +3142,17 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                         if (queryIdIndex == i &&
                             -1 != _intermediateQueryIds[i].IndexOf(resourceStringInfo._nonGlobalizedStringId, StringComparison.Ordinal))
                         {
-                            string tmp = null;
+                            string resKeyVariable = null;
                             if ((null != resourceStringInfo._Phrases[0]._baseResourseWord._resourceWordKeys) &&
                                 (0 < resourceStringInfo._Phrases[0]._baseResourseWord._resourceWordKeys.Count))
                             {
                                 if (null != resourceStringInfo._Phrases[0]._baseResourseWord._resourceWordKeys[0]._resKeyVariableForComposite)
                                 {
-                                    tmp = resourceStringInfo._Phrases[0]._baseResourseWord._resourceWordKeys[0]._resKeyVariableForComposite;
+                                    resKeyVariable = resourceStringInfo._Phrases[0]._baseResourseWord._resourceWordKeys[0]._resKeyVariableForComposite;
                                 }
                                 else
                                 {
-                                    tmp = resourceStringInfo._Phrases[0]._baseResourseWord._resourceWordKeys[0]._resKeyVariable;
+                                    resKeyVariable = resourceStringInfo._Phrases[0]._baseResourseWord._resourceWordKeys[0]._resKeyVariable;
                                 }
 
                                 if ((this._codeFormat == CodeFormat.PerlScriptMsaaPlayback) ||
@@ -3162,12 +3162,12 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                                 {
                                     foreach (ResourceKeyInfo resKeyInfo in _allResourceKeysInTheCode)
                                     {
-                                        if (resKeyInfo._resKeyVariable == tmp)
+                                        if (resKeyInfo._resKeyVariable == resKeyVariable)
                                         {
                                             if ((resKeyInfo._resKeyClass == ResKeyClass.LanguageNeutral) ||
                                                 (resKeyInfo._resKeyClass == ResKeyClass.Complex))
                                             {
-                                                tmp = null;
+                                                resKeyVariable = null;
                                             }
                                             break;
                                         }
@@ -3175,7 +3175,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                                 }
                             }
                                 
-                            if (null != tmp)
+                            if (null != resKeyVariable)
                             {
                                 if (0 == localizedCounter)
                                 {
@@ -3236,7 +3236,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                                 }
                                 else if (this._codeFormat == CodeFormat.ElementIdentificationFormat)
                                 {
-                                     composedString = composedString.Replace(resourceStringInfo._nonGlobalizedStringId, "{" + tmp + "}");
+                                     composedString = composedString.Replace(resourceStringInfo._nonGlobalizedStringId, "{" + resKeyVariable + "}");
                                 }
 
                                 if (this._codeFormat != CodeFormat.ElementIdentificationFormat)
@@ -3251,17 +3251,17 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                                     {
                                         if (CodeGlobalizer._codeGeneratorOptions.GenerateQidsInSeparateRegion && !CodeGlobalizer._codeGeneratorOptions.GenerateDefineQIdForNative)
                                         {
-                                            composedString = composedString + "&" + tmp;
+                                            composedString = composedString + "&" + resKeyVariable;
                                         }
                                         else
                                         {
                                             //e.g. _T("{testQueryId}")
-                                            composedString = composedString + "(wchar_t*) " + tmp;
+                                            composedString = composedString + "(wchar_t*) " + resKeyVariable;
                                         }
                                     }
                                     else
                                     {
-                                        composedString += tmp;
+                                        composedString += resKeyVariable;
                                     }
                                 }
                                 localizedCounter++;
@@ -3326,9 +3326,9 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
         internal String GlobalizeQueryIds(string[] queryIds, List<string> loadedModules, string targetProcessName, string mainModulePath, out string endOfResKeyCodeMarker)
         {
             string globalizedQueryIds = "";
-            List<string> supportedPLPL = new List<string>();
-            supportedPLPL.Add("Name");
-            supportedPLPL.Add("AccessibleName");
+            List<string> parametersToGlobalize = new List<string>();
+            parametersToGlobalize.Add("Name");
+            parametersToGlobalize.Add("AccessibleName");
 
             if (null == loadedModules)
             {
@@ -3343,10 +3343,10 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
             for (int i = 0; i < queryIds.Length; i++)
             {
-                string tmp = "\"" + queryIds[i] + "\"";
-                UpdateResourceStringInfoTable(rs, tmp, i, supportedPLPL, targetProcessName, loadedModules.ToArray());
+                string queryId = "\"" + queryIds[i] + "\"";
+                UpdateResourceStringInfoTable(rs, queryId, i, parametersToGlobalize, targetProcessName, loadedModules.ToArray());
 
-                globalizedQueryIds += tmp + "\r\n";
+                globalizedQueryIds += queryId + "\r\n";
             }
             globalizedQueryIds = globalizedQueryIds.TrimEnd(new char[] {'\n', '\r'});
 
@@ -3373,19 +3373,19 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 return null;
             } 
             char splitter = originalCode[0];
-            string[] Fpl = originalCode.Split(new char[]{splitter}, StringSplitOptions.RemoveEmptyEntries);
-            List<string> supportedPLPL = new List<string>();
-            supportedPLPL.Add(globalizedOriginalQueryMarker);
+            string[] originalStrings = originalCode.Split(new char[]{splitter}, StringSplitOptions.RemoveEmptyEntries);
+            List<string> parametersToGlobalize = new List<string>();
+            parametersToGlobalize.Add(globalizedOriginalQueryMarker);
 
             ClearGlobalizationTables();
 
-            foreach (string Fp in Fpl)
+            foreach (string originalString in originalStrings)
             {
                 char candDelim = ';';
                 bool foundDelimeter = false;
                 for (; candDelim < 254; candDelim++)
                 {
-                    if (-1 == Fp.IndexOf(candDelim))
+                    if (-1 == originalString.IndexOf(candDelim))
                     {
                         foundDelimeter = true;
                         break;
@@ -3393,17 +3393,17 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 }
                 if (!foundDelimeter)
                 {
-                    throw new System.InvalidOperationException("Can not find unique delimiter for " + Fp);
+                    throw new System.InvalidOperationException("Can not find unique delimiter for " + originalString);
                 }
 
-                string tmp = string.Format("\"{0}{1}='{2}'\"", candDelim, globalizedOriginalQueryMarker, Fp);
-                tmp += "&& Role = 'fake'";
+                string queryId = string.Format("\"{0}{1}='{2}'\"", candDelim, globalizedOriginalQueryMarker, originalString);
+                queryId += "&& Role = 'fake'";
 
                 RecordedStep rs = new RecordedStep(null, "Globalization", new Point(), System.DateTime.Now);
                 rs.RecordingOptions = new NativeCollectorRecordingOptions();
                 rs._mainModulePath = mainModulePath;
             
-                UpdateResourceStringInfoTable(rs, tmp, globalizedQueryIdIndex++, supportedPLPL, targetProcessName, loadedModules.ToArray());
+                UpdateResourceStringInfoTable(rs, queryId, globalizedQueryIdIndex++, parametersToGlobalize, targetProcessName, loadedModules.ToArray());
             }
 
             string globalizedStrings = GlobalizeCode(originalCode,
@@ -3512,25 +3512,25 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
         internal void UpdateResourceStringInfoTable(RecordedStep recordedStep, string queryId, int queryIdIndex, List<string> parametersToGlobalize, string targetProcessName, string[] resourceFileNames)
         {
-            int index, end2, ckstr = 0, parameterSubIndex;
+            int index, endScreenIdIndex, valueLength = 0, parameterSubIndex;
             int counter;
             string intermediateQueryId = queryId;
 
             foreach (string parametersToGlobalizeName in parametersToGlobalize)
             {
-                counter = end2 = index = 1;
+                counter = endScreenIdIndex = index = 1;
                 string screenIdType;
                 string screenIdClassName;
-                while (end2 < intermediateQueryId.Length)
+                while (endScreenIdIndex < intermediateQueryId.Length)
                 {
                     if (null != recordedStep)
                     {
-                        index = IndexOfNextParameterValue(intermediateQueryId, "Role", counter + 1, out ckstr, out end2, out parameterSubIndex);
+                        index = IndexOfNextParameterValue(intermediateQueryId, "Role", counter + 1, out valueLength, out endScreenIdIndex, out parameterSubIndex);
                     }
                     
-                    if (-1 != index && 0 < ckstr)
+                    if (-1 != index && 0 < valueLength)
                     {
-                        screenIdType = intermediateQueryId.Substring(index, ckstr);
+                        screenIdType = intermediateQueryId.Substring(index, valueLength);
                     }
                     else
                     {
@@ -3541,17 +3541,17 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                     
                     if (parametersToGlobalizeName != "ClassName")
                     {
-                        index = IndexOfNextParameterValue(intermediateQueryId, "ClassName", counter + 1, out ckstr, out end2, out parameterSubIndex);
-                        if (-1 != index && 0 < ckstr)
+                        index = IndexOfNextParameterValue(intermediateQueryId, "ClassName", counter + 1, out valueLength, out endScreenIdIndex, out parameterSubIndex);
+                        if (-1 != index && 0 < valueLength)
                         {
-                            screenIdClassName = intermediateQueryId.Substring(index, ckstr);
+                            screenIdClassName = intermediateQueryId.Substring(index, valueLength);
                         }
                     }
 
-                    index = IndexOfNextParameterValue(intermediateQueryId, parametersToGlobalizeName, counter + 1, out ckstr, out end2, out parameterSubIndex);
-                    if (-1 != index && 0 < ckstr)
+                    index = IndexOfNextParameterValue(intermediateQueryId, parametersToGlobalizeName, counter + 1, out valueLength, out endScreenIdIndex, out parameterSubIndex);
+                    if (-1 != index && 0 < valueLength)
                     {
-                        string screenIdValue = intermediateQueryId.Substring(index, ckstr);
+                        string screenIdValue = intermediateQueryId.Substring(index, valueLength);
                         if (-1 != screenIdValue.IndexOf("\'\'\'", StringComparison.Ordinal))
                         {
                             ProcessErrorMessages("Invalid number of consequent \"'\" in clause (should not be more than 2) - " + screenIdValue,
@@ -3619,12 +3619,12 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                             nonGlobalizedStringId = resInfo._nonGlobalizedStringId;
                         }
 
-                        intermediateQueryId = intermediateQueryId.Remove(index, ckstr);
+                        intermediateQueryId = intermediateQueryId.Remove(index, valueLength);
                         intermediateQueryId = intermediateQueryId.Insert(index, nonGlobalizedStringId);
-                        end2 = end2 + nonGlobalizedStringId.Length - ckstr;
+                        endScreenIdIndex = endScreenIdIndex + nonGlobalizedStringId.Length - valueLength;
                     }
 
-                    counter = end2;
+                    counter = endScreenIdIndex;
                 }
             }
             _originalQueryIds.Add(queryId);
