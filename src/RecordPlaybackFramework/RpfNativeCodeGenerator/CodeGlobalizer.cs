@@ -1902,9 +1902,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
             foreach (string resKey in _resourceKeysList)
             {
                 foundAll = true;
-                foreach (ResourceStringInfo resStringInfo in _globalizationTable)
+                foreach (ResourceStringInfo resourceStringInfo in _globalizationTable)
                 {
-                    ResourceStringInfo resourceStringInfo = resStringInfo;
                     List<int> indexes = resourceStringInfo.GetNonGlobalizedIndexes(0, true);
                     if (0 < indexes.Count)
                     {
@@ -1929,9 +1928,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
             if ((PlocStyles.Classic != CodeGlobalizer._codeGeneratorOptions.PlocStyle) && !foundAll)
             {
-                foreach (ResourceStringInfo resStringInfo in _globalizationTable)
+                foreach (ResourceStringInfo resourceStringInfo in _globalizationTable)
                 {
-                    ResourceStringInfo resourceStringInfo = resStringInfo;
                     List<int> indexes = resourceStringInfo.GetNonGlobalizedIndexes(0, true);
                     if (0 < indexes.Count && 0 == resourceStringInfo._Phrases[0]._childComponents.Count)
                     {
@@ -1949,7 +1947,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                                                                              ResKeyClass.Simple, CreateUniqueHasCode());
                                 resourceWord._resourceWordKeys = new List<ResourceKeyInfo>();
 
-                                ResourceKeyInfo resKeyInfo = ComposeResourceKeyInfo(resStringInfo, resKey);
+                                ResourceKeyInfo resKeyInfo = ComposeResourceKeyInfo(resourceStringInfo, resKey);
                                 resourceWord._resourceWordKeys.Add(resKeyInfo);
 
                                 resourceWords.Add(resourceWord);
@@ -2000,9 +1998,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                     }
                 }
 
-                foreach (ResourceStringInfo resStringInfo in _globalizationTable)
+                foreach (ResourceStringInfo resourceStringInfo in _globalizationTable)
                 {
-                    ResourceStringInfo resourceStringInfo = resStringInfo;
                     if (1 < resourceStringInfo._Phrases.Count)
                     {
                         Phrase placeholderPhrase = new Phrase(resourceStringInfo._Phrases[0]);
@@ -2121,9 +2118,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
         {
             List<string> stringList = new List<string>();
 
-            foreach (ResourceStringInfo resStringInfo in _globalizationTable)
+            foreach (ResourceStringInfo resourceStringInfo in _globalizationTable)
             {
-                ResourceStringInfo resourceStringInfo = resStringInfo;
                 List<int> indexes = resourceStringInfo.GetNonGlobalizedIndexes(0, true);
 
                 foreach (int i in indexes)
@@ -3573,9 +3569,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                         Phrase phraseToSearch = new Phrase(screenIdValue);
                         bool runtimeStringMatched = false;
                         string nonGlobalizedStringId = null;
-                        foreach (ResourceStringInfo rsInfo in _globalizationTable)
+                        foreach (ResourceStringInfo resInfo in _globalizationTable)
                         {
-                            ResourceStringInfo resInfo = rsInfo;
                             if (resInfo._Phrases[0]._baseResourseWord.Compare(phraseToSearch._baseResourseWord, false))
                             {
                                 if ((_codeGeneratorOptions.PlocStyle == PlocStyles.Classic) ||
