@@ -1822,7 +1822,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
                 {
                     stringsNotFound += "\t" + notFoundStrings[i] + "\r\n";
 
-                    if (i == _weightInTargetMainModule)
+                    if (i == 10)
                     {
                         stringsNotFound += "and more ...\r\n";
                         break;
