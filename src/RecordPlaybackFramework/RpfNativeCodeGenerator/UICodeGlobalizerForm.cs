@@ -204,33 +204,33 @@ namespace MS.RecordPlaybackFramework.RpfNativeCodeGenerator
 
         internal static string ComposeInitialSearchDirectory(RpfRecordedStepCollection recordedSteps)
         {
-            string tempString = null;
+            string searchDirectory = null;
             if (recordedSteps != null)
             {
                 foreach (RpfNativeCollector.RecordedStep step in recordedSteps)
                 {
-                    if (tempString == null)
+                    if (searchDirectory == null)
                     {
-                        tempString = step.MainModulePath;
+                        searchDirectory = step.MainModulePath;
                     }
                     else
                     {
-                        for (int i = 0; step.MainModulePath != null && i < step.MainModulePath.Length && i < tempString.Length; i++)
+                        for (int i = 0; step.MainModulePath != null && i < step.MainModulePath.Length && i < searchDirectory.Length; i++)
                         {
-                            if (tempString[i] != step.MainModulePath[i])
+                            if (searchDirectory[i] != step.MainModulePath[i])
                             {
-                                tempString = tempString.Substring(0, i);
+                                searchDirectory = searchDirectory.Substring(0, i);
                                 break;
                             }
                         }
                     }
                 }
             }
-            if (tempString == null || tempString.Length == 0)
+            if (searchDirectory == null || searchDirectory.Length == 0)
             {
-                tempString = Environment.GetEnvironmentVariable("windir");
+                searchDirectory = Environment.GetEnvironmentVariable("windir");
             }
-            return tempString;
+            return searchDirectory;
         }
 
         private static bool IsCurrentOSPseudoLoc()
