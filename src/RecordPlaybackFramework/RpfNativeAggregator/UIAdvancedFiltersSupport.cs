@@ -213,17 +213,15 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
             {
                 foreach (string item in _termStepNames)
                 {
-                    string groupName = item;
-                    listBoxQueryCodeSense.Items.Add(groupName);
+                    listBoxQueryCodeSense.Items.Add(item);
                 }
                 return;
             }
             #region update QueryBuilder
 
             //first, check if we're at a step name
-            foreach (string item in _termStepNames)
+            foreach (string stepName in _termStepNames)
             {
-                string stepName = item;
                 if (queryLine.EndsWith(stepName + '.', StringComparison.Ordinal) 
                     || queryLine.EndsWith(_stringParent + '.', StringComparison.Ordinal))
                 {
@@ -238,8 +236,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
                     {
                     foreach (string fieldName in _recordedStepFieldNames)
                     {
-                        string stepFieldName = fieldName;
-                        listBoxQueryCodeSense.Items.Add(stepFieldName);
+                        listBoxQueryCodeSense.Items.Add(fieldName);
                     }
                     if (queryType == QueryType.Filtering )
                         listBoxQueryCodeSense.Items.Remove(_recordedStepFieldNames[_recordedStepFieldNames.Length - 1]);
@@ -250,16 +247,14 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
             }
 
             //next, check if we're at a stepField Name
-            foreach (string item in _recordedStepFieldNames)
+            foreach (string stepFieldName in _recordedStepFieldNames)
             {
-                string stepFieldName = item;
                 if (queryLine.EndsWith(stepFieldName, StringComparison.Ordinal) || queryLine.EndsWith("\"", StringComparison.Ordinal))
                 {
                     //we might have the relation here, provide '&' option there
                     foreach (string relationName in _relationConditionNames)
                     {
-                        string currentRelationName = relationName;
-                        if (queryLine.Contains(currentRelationName))                        
+                        if (queryLine.Contains(relationName))                        
                         {
                         listBoxQueryCodeSense.Items.Add("&");
                             if (queryType == QueryType.Output && !queryLine.Contains(_recordedStepFieldNames[_recordedStepFieldNames.Length - 1]))
@@ -275,8 +270,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
                     {
                 foreach (string relationName in _relationConditionNames)
                 {
-                            string currentRelationName = relationName;
-                            listBoxQueryCodeSense.Items.Add(currentRelationName);
+                            listBoxQueryCodeSense.Items.Add(relationName);
                         }
                     }
                     return;
@@ -285,8 +279,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
             //next, check if we're at a property value
             foreach (string actionName in _allActionStrings)
             {
-                string currentActionName = actionName;
-                if(queryLine.EndsWith(currentActionName, StringComparison.Ordinal))
+                if(queryLine.EndsWith(actionName, StringComparison.Ordinal))
                 {
                     listBoxQueryCodeSense.Items.Add("&");
                     return;
@@ -295,27 +288,24 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
             //and at last - if we're at the relation - provide us with relation candidates.
             foreach (string relationName in _relationConditionNames)
             {
-                string currentRelationName = relationName;
-                if (queryLine.EndsWith(currentRelationName, StringComparison.Ordinal))
+                if (queryLine.EndsWith(relationName, StringComparison.Ordinal))
                 {
                     int indexOfDot = queryLine.LastIndexOf(".", StringComparison.Ordinal);
                     if (indexOfDot != -1)
                     {
                         string relationFieldName = queryLine.Substring(indexOfDot+1);
-                        relationFieldName = relationFieldName.Substring(0, relationFieldName.Length - currentRelationName.Length);
+                        relationFieldName = relationFieldName.Substring(0, relationFieldName.Length - relationName.Length);
                         if (relationFieldName == RecordedStepFields.ActionName.ToString())
                         {
                             foreach (string actionName in _allActionStrings)
                             {
-                                string currentActionName = actionName;
-                                listBoxQueryCodeSense.Items.Add(currentActionName);
+                                listBoxQueryCodeSense.Items.Add(actionName);
                             }
                         }
                     }
                     foreach (string item in _termStepNames)
                     {
-                        string stepFieldName = item;
-                        listBoxQueryCodeSense.Items.Add(stepFieldName);
+                        listBoxQueryCodeSense.Items.Add(item);
                     }
                     return;
                 }
@@ -325,8 +315,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
             {
                     foreach (string item in _termStepNames)
                 {
-                        string stepFieldName = item;
-                        listBoxQueryCodeSense.Items.Add(stepFieldName);
+                        listBoxQueryCodeSense.Items.Add(item);
                     }
             }
             #endregion
@@ -354,9 +343,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
             }
             else
             {
-                foreach (string item in _termStepNames)
+                foreach (string stepName in _termStepNames)
                 {
-                    string stepName = item;
                     if (newQuery.EndsWith(stepName, StringComparison.Ordinal) || newQuery.EndsWith(_stringParent, StringComparison.Ordinal))
                     {
                         queryTextBox.Text = newQuery + '.';
