@@ -115,9 +115,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                         {
                             if (filtered.Count > 0)
                             {
-                                RpfRecordedStepCollection originalRecordedCollection = 
-                                    new RpfRecordedStepCollection(filtered[filtered.Count - 1], recordedStep);
-                                ret = FilterRecordedStep(originalRecordedCollection, filter);
+                                ret = FilterRecordedStep(new RpfRecordedStepCollection(filtered[filtered.Count - 1], recordedStep), filter);
                                 filtered.RemoveAt(filtered.Count - 1);
                             }
                             else
@@ -302,8 +300,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
 
             RecordedStep recordedStepA = null;
             RecordedStep recordedStepB = null;
-            RecordedStep recordedStepOriginal = new RecordedStep((MsaaElementInfo)null,
-                                                    (string)null,
+            RecordedStep recordedStepOriginal = new RecordedStep(null,
+                                                    null,
                                                     new Extensions.Point(),
                                                     System.DateTime.Now);
 
@@ -711,8 +709,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
 
                 //
                 // Check that the filtering and output queries are valid - that is that the terms name valid steps and fields
-                RecordedStep origin = new RecordedStep((MsaaElementInfo)null,
-                        (string)null,
+                RecordedStep origin = new RecordedStep(null,
+                        null,
                         new Extensions.Point(),
                         System.DateTime.Now);
                 RpfRecordedStepCollection validSteps = new RpfRecordedStepCollection(origin, origin);
