@@ -26,7 +26,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
         #region private members
 
         /// <summary>
-        /// Region A: Support object that performs all the backend work. Event handlers are just redirected to this object to get the work done.
+        /// Support object that performs all the backend work. Event handlers are just redirected to this object to get the work done.
         /// </summary>
         private UIAdvancedFiltersSupport _uiAdvancedFiltersSupport;
 
@@ -108,7 +108,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
         }
         #endregion
 
-        // Dispose is overriden to dispose the components objects - REGION B
+        // Dispose is overriden to dispose the components objects
         #region Dispose
         /// <summary>
         /// Clean up any resources being used
@@ -129,7 +129,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
         #endregion
         [NonSerialized]
         private System.ComponentModel.IContainer components = null;
-        // Sets up the visual components - REGION C
+        // Sets up the visual components
         #region InitializeComponent
         /// <summary>
         /// InitializeCompoent
@@ -576,7 +576,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeAggregator
         }
         #endregion
 
-        // Main event handlers are defined here - REGION D
+        // Main event handlers are defined here
         #region main event handlers
 
         private void listViewFilterNames_SelectedIndexChanged(object sender, EventArgs e)
