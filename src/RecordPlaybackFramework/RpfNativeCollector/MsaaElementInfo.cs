@@ -1697,7 +1697,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                         }
                         else if (tTemp == typeof(AccessibleUia))
                         {
-                            msaaElement = new MsaaElementInfo((IAccessible)(AccessibleUia)curObj, 0);
+                            msaaElement = new MsaaElementInfo((AccessibleUia)curObj, 0);
                         }
                         else
                         {
@@ -2484,7 +2484,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             // the remaining available parameters            
             if (lhMsaaElement._hWnd != IntPtr.Zero && 
                 rhMsaaElement._hWnd != IntPtr.Zero &&
-                (IntPtr)lhMsaaElement._hWnd != (IntPtr)rhMsaaElement._hWnd)
+                lhMsaaElement._hWnd != rhMsaaElement._hWnd)
                 return false;
 
             // If they both don't have child IDs then we compare the other parameters

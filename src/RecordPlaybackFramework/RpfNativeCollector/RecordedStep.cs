@@ -513,7 +513,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             {
                 if (firstLetterInSourceString == '\0')
                 {
-                    sourceString = ((char)delimiter) + sourceString;
+                    sourceString = delimiter + sourceString;
                 }
                 else
                 {
@@ -522,7 +522,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                         sourceString = sourceString.Replace(firstLetterInSourceString, delimiter);
                     }
 
-                    sourceString = sourceString.Insert(0, ((char)delimiter) + insertString);
+                    sourceString = sourceString.Insert(0, delimiter + insertString);
                 }
             }
 
@@ -550,7 +550,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                     if (_recordingOptions.UseControlId)
                     {
                         hasId = uiElement.UpdateControlId();
-                        if (uiElement.ControlId == ((IntPtr)uiElement.Hwnd).ToInt32())
+                        if (uiElement.ControlId == uiElement.Hwnd.ToInt32())
                         {
                             hasId = false;
                         }
