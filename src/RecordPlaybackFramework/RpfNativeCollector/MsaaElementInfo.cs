@@ -956,7 +956,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 //browser crash if it has multiple tab.
                 if (updateRoleText)
                 {
-                    StringBuilder tempString = new StringBuilder(STATE_SYSTEM_DEFAULT);
+                    StringBuilder tempString = new StringBuilder(256);
 
                     NativeMethods.GetRoleText((int)_msaaRole, tempString, (uint)tempString.Capacity);
                     _msaaRoleLocalizedText = tempString.ToString();
@@ -1014,7 +1014,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             }
             else
             {
-                StringBuilder tempString = new StringBuilder(STATE_SYSTEM_DEFAULT);
+                StringBuilder tempString = new StringBuilder(256);
 
                 if (0 < NativeMethods.GetClassName(_hWnd, tempString, tempString.Capacity))
                 {
