@@ -1778,8 +1778,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             IntPtr hwnd = (IntPtr)0;
             NativeMethods.RECT bounding;
 
-            int x, y, temp, temp2;
-            if (GetBoudingRectangle(out x, out y, out temp, out temp2))
+            int x, y, width, height;
+            if (GetBoudingRectangle(out x, out y, out width, out height))
             {
                 x += (int)relativeCoordinates.X;
                 y += (int)relativeCoordinates.Y;
