@@ -956,7 +956,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                 //browser crash if it has multiple tab.
                 if (updateRoleText)
                 {
-                    StringBuilder tempString = new StringBuilder(STATE_SYSTEM_DEFAULT);
+                    StringBuilder tempString = new StringBuilder(256);
 
                     NativeMethods.GetRoleText((int)_msaaRole, tempString, (uint)tempString.Capacity);
                     _msaaRoleLocalizedText = tempString.ToString();
@@ -1014,7 +1014,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             }
             else
             {
-                StringBuilder tempString = new StringBuilder(STATE_SYSTEM_DEFAULT);
+                StringBuilder tempString = new StringBuilder(256);
 
                 if (0 < NativeMethods.GetClassName(_hWnd, tempString, tempString.Capacity))
                 {
@@ -1697,7 +1697,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
                         }
                         else if (tTemp == typeof(AccessibleUia))
                         {
-                            msaaElement = new MsaaElementInfo((IAccessible)(AccessibleUia)curObj, 0);
+                            msaaElement = new MsaaElementInfo((AccessibleUia)curObj, 0);
                         }
                         else
                         {
@@ -1778,8 +1778,8 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             IntPtr hwnd = (IntPtr)0;
             NativeMethods.RECT bounding;
 
-            int x, y, temp, temp2;
-            if (GetBoudingRectangle(out x, out y, out temp, out temp2))
+            int x, y, width, height;
+            if (GetBoudingRectangle(out x, out y, out width, out height))
             {
                 x += (int)relativeCoordinates.X;
                 y += (int)relativeCoordinates.Y;
@@ -2484,7 +2484,7 @@ namespace MS.RecordPlaybackFramework.RpfNativeCollector
             // the remaining available parameters            
             if (lhMsaaElement._hWnd != IntPtr.Zero && 
                 rhMsaaElement._hWnd != IntPtr.Zero &&
-                (IntPtr)lhMsaaElement._hWnd != (IntPtr)rhMsaaElement._hWnd)
+                lhMsaaElement._hWnd != rhMsaaElement._hWnd)
                 return false;
 
             // If they both don't have child IDs then we compare the other parameters
